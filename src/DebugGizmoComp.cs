@@ -58,4 +58,16 @@ public class DebugGizmoComp : MonoBehaviour
         _d = d;
     }
 
+    void OnDrawGizmos()
+    {
+        Gizmos.color = _color;
+        switch (_drawType)
+        {
+            case GizmoDrawType.line: Gizmos.DrawLine(_a, _b); break;
+            case GizmoDrawType.ray: Gizmos.DrawRay(_a, _b); break;
+            case GizmoDrawType.sphere: Gizmos.DrawSphere(_a, _r); break;
+            case GizmoDrawType.triangle: Gizmos.DrawLine(_a, _b); Gizmos.DrawLine(_b, _c); Gizmos.DrawLine(_c, _a); break;
+            case GizmoDrawType.rect: Gizmos.DrawLine(_a, _b); Gizmos.DrawLine(_b, _c); Gizmos.DrawLine(_c, _d); Gizmos.DrawLine(_d, _a); break;
+        }
+    }
 }

@@ -317,7 +317,7 @@ public class EffectText : Text
             {
                 maxPos = dot;
             }
-            else if (dot < minPos)
+            if (dot < minPos)
             {
                 minPos = dot;
             }
@@ -633,7 +633,6 @@ public class EffectText : Text
             // pool.
             if (open.Count > 0)
             {
-                beginIndex = open[0].tagMatch.Index;
                 for (int i = 0, size2 = open.Count; i < size2; i++)
                 {
                     open[i].Reset();

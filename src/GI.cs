@@ -1,10 +1,7 @@
-using Excel;
 using Game;
 using Game.Scene;
-using Game.Scene.Chapter;
 using Game.Res;
 using Game.Sound;
-using Game.UAct;
 using Game.Util;
 using Game.Lua;
 using UnityBase;

@@ -2,7 +2,6 @@ using UnityBase;
 using Game.Lua;
 using Game;
 using UnityBase.Res;
-using Slua;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Rendering;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Debugger;
 using UnityEngine.EventSystems;
 
 /// <summary>
@@ -57,6 +56,7 @@ public class UIMouseDragController
         // both.
         m_ObjectParent = obj.transform.parent;
         m_ObjectIndex = obj.transform.GetSiblingIndex();
+        m_ObjPos = obj.transform.localPosition;
         obj.transform.SetParent(m_DragPanel.transform);
         // Positions the object on the pointer at once, so it does not show at its old spot for a
         // frame.
@@ -98,6 +98,9 @@ public class UIMouseDragController
     {
         if (m_Object != null && m_ObjectParent != null)
         {
+            m_Object.transform.SetParent(m_ObjectParent);
+            m_Object.transform.SetSiblingIndex(m_ObjectIndex);
+            m_Object.transform.localPosition = m_ObjPos;
             m_Object = null;
         }
     }
@@ -137,7 +140,7 @@ public class UIMouseDragController
         Clear();
         if (m_DragPanel != null)
         {
-            // Destroying the panel also destroys anything still parented under it.
+            // Clear has put the dragged object back, so only the panel goes.
             UnityEngine.Object.Destroy(m_DragPanel);
             m_DragPanel = null;
         }

@@ -1,4 +1,3 @@
-using Debugger;
 using UnityEngine;
 using SceneBase.SceneObjects;
 using Delegate = System.Delegate;

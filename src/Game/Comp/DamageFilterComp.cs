@@ -1,4 +1,3 @@
-using Debugger;
 using UnityBase.Event;
 using SceneBase.Components;
 using SceneBase.SceneObjects;

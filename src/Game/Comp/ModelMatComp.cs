@@ -13,7 +13,7 @@ namespace Game.Comp
     /// Keeps each renderer's own materials and layers named extra materials in front of or behind
     /// them; the rebuilt array is front materials, then the originals, then the behind ones.
     /// </summary>
-    public class ModelMatComp : Component
+    public class ModelMatComp : SceneBase.Components.Component
     {
         private SceneObject m_so;
         private Renderer[] m_renderers;

@@ -1,4 +1,3 @@
-using Debugger;
 using SceneBase.Motion;
 using SceneBase.Components;
 using SceneBase.SceneObjects;

@@ -53,11 +53,11 @@ namespace Game.Comp
             base.Removed();
         }
 
-        public override void Dispose()
+        public override void GiveUp()
         {
             _path = null;
             _showGos = null;
-            base.Dispose();
+            base.GiveUp();
         }
 
         private void OnMainBodyAttached(object value, object attachParam)
@@ -130,7 +130,7 @@ namespace Game.Comp
                     var dir = (_path[i] - _path[i - 1]).normalized;
                     for (int j = 0; j < n; j++)
                     {
-                        list.Add(_path[i - 1] + (j + 1) * dir);
+                        list.Add(_path[i - 1] + (j + 1) * _intervalDis * dir);
                     }
                 }
 

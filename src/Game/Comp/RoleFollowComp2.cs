@@ -56,9 +56,9 @@ namespace Game.Comp
 
             _so.position = _target.position - _target.forward * _r;
             float eularY = _target.eulerAngles.y - _so.eulerAnglesY;
-            // Eases yaw toward the target by deltaTime times the gap each frame: a 30 degree gap
-            // at 0.02 s turns 0.6 degrees.
-            _so.eulerAnglesY += eularY * Time.deltaTime * 1;
+            // Eases yaw toward the target by deltaTime times rotateSpeed times the gap each frame:
+            // a 30 degree gap at 0.02 s and rotateSpeed 1 turns 0.6 degrees.
+            _so.eulerAnglesY += eularY * Time.deltaTime * _rotateSpeed;
         }
 
         public void Init(Transform target, float r, float moveSpeed, float rotateSpeed)

@@ -2,6 +2,7 @@ using SceneBase.Components;
 using UnityEngine;
 using System.Collections.Generic;
 using SceneBase.SceneObjects;
+using UnityBase;
 
 namespace Game.Comp
 {

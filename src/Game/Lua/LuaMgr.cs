@@ -11,6 +11,7 @@ namespace Game.Lua
             // Each LuaMgr owns one LuaState. LuaSetTop(0) starts it with an empty stack.
             _luaState = new LuaInterface.LuaState();
             _luaState.LuaSetTop(0);
+            _luaState.AddLoader(CustomLoader);
         }
         LuaInterface.LuaState _luaState;
         public LuaInterface.LuaState lua { get { return _luaState; } }

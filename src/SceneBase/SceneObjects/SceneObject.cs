@@ -938,11 +938,10 @@ namespace SceneBase.SceneObjects
         public Vector3 cfgCenter
         {
             get { return m_cfgCenter; }
-            // This setter does not set _centerDirty, so realCenter keeps the old value until scale
-            // changes or a single axis is set.
             set
             {
                 m_cfgCenter = value;
+                _centerDirty = true;
             }
         }
         public Vector3 realCenter

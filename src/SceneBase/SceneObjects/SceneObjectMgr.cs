@@ -32,7 +32,7 @@ namespace SceneBase.SceneObjects
 
         public SceneObject mainRole { get; set; }
 
-        public void Init() { }
+        public void Init() { RegisterLateUpdate(1, OnLateUpdate); }
 
         #region Timer
         public virtual object RegisterUpdate(float frequence, UnityBase.Timer.OnTimerEvent method, int priority = 0, object args = null)
@@ -200,10 +200,9 @@ namespace SceneBase.SceneObjects
         #region 四叉树
         /// <summary>
         /// The tree is rebuilt from the list each time because objects move and the tree does not
-        /// follow position changes. This handler has to be registered for late update before that
-        /// can happen.
+        /// follow position changes. Init registers this handler for late update.
         /// </summary>
-        private void OnLateUpdate(object args, UnityBase.Timer.TimerHandler timer)
+        private void OnLateUpdate(object args, float efTime)
         {
             _qt.Clear();
             for (int i = 0, j = _objs.Count; i < j; ++i)

@@ -372,7 +372,7 @@ namespace Game.Scene.Ani
             m_PreAnimName = m_AnimName;
             m_PreAnimState = m_CurAnimState;
             m_CurAnimState = m_AnimObject.GetAnimation()[sName];
-            m_CurAnimState.speed = speed;
+            m_CurAnimState.speed = -1f * speed;
 
             m_AnimObject.evtCtrl.Event((int)AniEvent.AE_ANIMATION_START,
                                      GBEventData.G(m_AnimObject, m_AnimName, sName, m_AnimObject.GetAnimation()[sName].wrapMode));
@@ -396,7 +396,7 @@ namespace Game.Scene.Ani
             m_AnimName = sName;
 
             m_AnimObject.evtCtrl.Event((int)AniEvent.AE_ANIMATION_POST_PLAY, 
-                                    GBEventData.G(m_AnimObject, m_AnimName, m_PreAnimName, wrapMode, false, fFadeTime, QueueMode.CompleteOthers));
+                                    GBEventData.G(m_AnimObject, m_PreAnimName, m_AnimName, wrapMode, false, fFadeTime, QueueMode.CompleteOthers));
         }
 
         public void RePlayerAnimation()

@@ -1,4 +1,3 @@
-using MilitaryAssault;
 using UnityBase.Timer;
 using UnityEngine;
 
@@ -214,7 +213,7 @@ namespace Game.Scene.Ani
         /// </summary>
         public virtual void PlayLoopAnimation(string sName, float fFadeTime = 0.1f, bool ClearPreAnim = false, float speed = 1.0f,float offset =0.0f)
         {
-            PlayAnimation(sName, fFadeTime, UnityEngine.WrapMode.Loop, ClearPreAnim, 1.0f);
+            PlayAnimation(sName, fFadeTime, UnityEngine.WrapMode.Loop, ClearPreAnim, speed);
         }
 
         /// <summary>

@@ -1,0 +1,9 @@
+namespace Game.Platform
+{
+    public enum EPlatform
+    {
+        Editor,
+        Android,
+        iOS,
+    }
+}

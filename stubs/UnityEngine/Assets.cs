@@ -1,0 +1,149 @@
+// Stand-in for the engine's assets (Resources, AssetBundle, TextAsset): assets are plain files. A ".prefab" file is a
+// plain layout in this stand-in's own format (see AssetFiles); any other file is a TextAsset. A bundle is a zip of such files.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        readonly byte[] m_Bytes;
+        public TextAsset() : this("") { }
+        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
+        internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
+        public string text => Encoding.UTF8.GetString(m_Bytes);
+        public byte[] bytes => m_Bytes;
+        public override string ToString() => text;
+    }
+
+    /// <summary>Reads Application.dataPath/Resources. A path names a file without its extension; each asset is read once.</summary>
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+
+        public static Object Load(string path) => Load(path, typeof(Object));
+        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
+        public static Object Load(string path, Type type)
+        {
+            string full = Path.Combine(Application.dataPath, "Resources", path);
+            string dir = Path.GetDirectoryName(full), name = Path.GetFileName(full);
+            if (!Directory.Exists(dir)) return null;
+            foreach (var file in Directory.GetFiles(dir, name + ".*").OrderBy(f => f, StringComparer.Ordinal))
+            {
+                if (file.EndsWith(".meta")) continue;
+                if (!s_Loaded.TryGetValue(file, out var obj) || obj == null)
+                    s_Loaded[file] = obj = AssetFiles.Read(name, Path.GetExtension(file), File.ReadAllBytes(file));
+                if (type.IsInstanceOfType(obj)) return obj;
+            }
+            return null;
+        }
+    }
+
+    /// <summary>A bundle file: a zip whose entries are asset files, read as Resources reads them.</summary>
+    public class AssetBundle : Object
+    {
+        string[] m_Names;
+        Object[] m_Assets;
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
+            var names = new List<string>();
+            var assets = new List<Object>();
+            using (var zip = ZipFile.OpenRead(path))
+                foreach (var entry in zip.Entries)
+                {
+                    if (entry.Name.Length == 0) continue;
+                    using (var s = entry.Open())
+                    using (var ms = new MemoryStream())
+                    {
+                        s.CopyTo(ms);
+                        assets.Add(AssetFiles.Read(Path.GetFileNameWithoutExtension(entry.Name), Path.GetExtension(entry.Name), ms.ToArray()));
+                    }
+                    names.Add(entry.FullName.ToLowerInvariant());
+                }
+            return new AssetBundle { name = Path.GetFileName(path), m_Names = names.ToArray(), m_Assets = assets.ToArray() };
+        }
+
+        public string[] GetAllAssetNames() => (string[])m_Names.Clone();
+        public Object[] LoadAllAssets() => (Object[])m_Assets.Clone();
+        public T[] LoadAllAssets<T>() where T : Object => m_Assets.OfType<T>().ToArray();
+        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
+        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
+        /// <summary>By the entry's path or by the asset's name, case-insensitive.</summary>
+        public Object LoadAsset(string name, Type type)
+        {
+            string key = name.ToLowerInvariant();
+            for (int i = 0; i < m_Assets.Length; i++)
+                if ((m_Names[i] == key || m_Assets[i].name.ToLowerInvariant() == key) && type.IsInstanceOfType(m_Assets[i]))
+                    return m_Assets[i];
+            return null;
+        }
+
+        /// <summary>With true the assets read from the bundle are destroyed too.</summary>
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects) foreach (var a in m_Assets) DestroyImmediate(a);
+            DestroyImmediate(this);
+        }
+    }
+
+    /// <summary>
+    /// Turns an asset file into an object. The prefab layout: one object a line, children indented by two spaces more than
+    /// their parent, each line "name" or "name: Component, Component" (a type's full or short name); '#' starts a comment.
+    ///   PrgPanel: RectTransform
+    ///     lblPrg: RectTransform, Text
+    /// A prefab lives under an inactive holder object, so it is out of the scene and never runs; Instantiate copies it out.
+    /// </summary>
+    static class AssetFiles
+    {
+        static GameObject s_Holder;
+
+        internal static Object Read(string name, string ext, byte[] bytes)
+        {
+            if (ext.Equals(".prefab", StringComparison.OrdinalIgnoreCase))
+                return ReadPrefab(name, Encoding.UTF8.GetString(bytes));
+            if (ext.Equals(".png", StringComparison.OrdinalIgnoreCase)) return Texture2D.ReadPng(name, bytes);
+            if (ext.Equals(".spriteatlas", StringComparison.OrdinalIgnoreCase)) return U2D.SpriteAtlas.Read(name, Encoding.UTF8.GetString(bytes));
+            if (ext.Equals(".asset", StringComparison.OrdinalIgnoreCase)) return ScriptableObject.Read(name, Encoding.UTF8.GetString(bytes));
+            return new TextAsset(bytes) { name = name };
+        }
+
+        static GameObject ReadPrefab(string name, string text)
+        {
+            if (s_Holder == null) { s_Holder = new GameObject("[Assets]"); s_Holder.SetActive(false); }
+            var stack = new List<Transform> { s_Holder.transform };
+            GameObject root = null;
+            foreach (var raw in text.Split('\n'))
+            {
+                var line = raw.Split('#')[0].TrimEnd();
+                if (line.Trim().Length == 0) continue;
+                int depth = (line.Length - line.TrimStart().Length) / 2 + 1;
+                if (depth > stack.Count || (root != null && depth == 1)) throw new FormatException($"prefab {name}: bad indent: {raw}");
+                var parts = line.Trim().Split(new[] { ':' }, 2);
+                var go = new GameObject(parts[0].Trim());
+                go.transform.SetParent(stack[depth - 1], false);
+                if (parts.Length > 1)
+                    foreach (var typeName in parts[1].Split(',').Select(t => t.Trim()).Where(t => t.Length > 0))
+                        go.AddComponent(FindType(typeName) ?? throw new FormatException($"prefab {name}: no component type {typeName}"));
+                stack.RemoveRange(depth, stack.Count - depth);
+                stack.Add(go.transform);
+                root = root ?? go;
+            }
+            if (root == null) throw new FormatException($"prefab {name} is empty");
+            root.name = name;
+            return root;
+        }
+
+        static Type FindType(string typeName)
+        {
+            var types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .Where(t => typeof(Component).IsAssignableFrom(t)).ToList();
+            return types.FirstOrDefault(t => t.FullName == typeName) ?? types.FirstOrDefault(t => t.Name == typeName);
+        }
+    }
+}
