@@ -72,7 +72,14 @@ public static class Host
         }
         Configure(dataPath, persistent, platform);
         BuildScene();
-        EngineLoop.RunFrames(frames);
+        // frames keep the engine's pace: each one takes its time step of wall-clock time
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (int i = 1; i <= frames; i++)
+        {
+            EngineLoop.Step();
+            var ahead = (int)(i * EngineLoop.frameTime * 1000 - clock.ElapsedMilliseconds);
+            if (ahead > 0) System.Threading.Thread.Sleep(ahead);
+        }
         return 0;
     }
 }

@@ -59,7 +59,11 @@ public static class TestEnv
         Root = MakeApp($"http://127.0.0.1:{FreePort()}/");
         Host.Configure(Path.Combine(Root, "app", "Assets"), Path.Combine(Root, "persist"), RuntimePlatform.LinuxPlayer);
         Host.BuildScene();
-        EngineLoop.RunUntil(() => GI.luaMgr != null && UnityEngine.Object.FindObjectOfType<GameStart>() != null, 2000);
+        for (int i = 0; i < 2000 && UnityEngine.Object.FindObjectOfType<GameStart>() == null; i++)
+        {
+            EngineLoop.Step();
+            System.Threading.Thread.Sleep(2);
+        }
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameStart>());
     }
 }
