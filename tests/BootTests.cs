@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -6,35 +5,22 @@ using Xunit;
 
 public class BootTests
 {
-    static string RunHost(string root, int frames = 150)
-    {
-        var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-        foreach (var a in new[] { typeof(Host).Assembly.Location, "--dataPath", Path.Combine(root, "app", "Assets"), "--persistentDataPath", Path.Combine(root, "persist"), "--frames", frames.ToString() })
-            psi.ArgumentList.Add(a);
-        using var p = Process.Start(psi);
-        var output = p.StandardOutput.ReadToEndAsync();
-        var errors = p.StandardError.ReadToEnd();
-        Assert.True(p.WaitForExit(60000));
-        Assert.Equal(0, p.ExitCode);
-        return output.Result + errors;
-    }
-
     [Fact]
     public void StartExtractsOnceThenSkips_AndStopsWithoutGameVals()
     {
         var root = TestEnv.MakeApp($"http://127.0.0.1:{TestEnv.FreePort()}/");
-        var first = RunHost(root);
+        var first = TestEnv.RunHost(root);
         Assert.Contains("开始解包文件", first);
         Assert.Contains("更新失败", first);
         Assert.True(File.Exists(Path.Combine(root, "1.clientData", "files.txt")));
         Assert.True(File.Exists(Path.Combine(root, "1.clientData", "lua", "lua1", "LuaInit.lua")));
 
-        var second = RunHost(root);
+        var second = TestEnv.RunHost(root);
         Assert.DoesNotContain("开始解包文件", second);
         Assert.Contains("更新失败", second);
 
         File.Delete(Path.Combine(root, "app", "Assets", "StreamingAssets", "GameVals.txt"));
-        var third = RunHost(root, 20);
+        var third = TestEnv.RunHost(root, 20);
         Assert.Contains("Invalid path in RawDataProvider", third);
         Assert.DoesNotContain("更新失败", third);
     }

@@ -16,8 +16,8 @@ using Xunit;
 
 public class FrameworkTests
 {
-    // The framework's managers as UB makes them (the game's own ones when the program is already up).
-    static void Up() { UB.InstMgrs(); UB.Init(); }
+    // The framework as the program joins it: GameStart's GI.InstMgrs/GI.Init fill UB and GI.
+    static void Up() => TestEnv.Boot();
 
     [Fact]
     public void EventsRunByPriorityWithOnceAndOffDuringDispatch()
@@ -25,46 +25,46 @@ public class FrameworkTests
         Up();
         var log = new List<string>();
         EvtCallback a = (v, p) => log.Add("a" + v + p), c = (v, p) => log.Add("c");
-        EvtCallback b = (v, p) => { log.Add("b"); UB.evtMgr.Off(9001, c); };
-        UB.evtMgr.On(9001, a, "!", 5);
-        UB.evtMgr.On(9001, b, null, 0);
-        UB.evtMgr.On(9001, c, null, 5);
-        UB.evtMgr.Once(9001, (v, p) => log.Add("once"), null, 1);
-        UB.evtMgr.On(9001, a, "?", -10);   // already there: keeps its slot, takes the new param
-        UB.evtMgr.Event(9001, 1);
-        UB.evtMgr.Event(9001, 2);
+        EvtCallback b = (v, p) => { log.Add("b"); GI.evtMgr.Off(9001, c); };
+        GI.evtMgr.On(9001, a, "!", 5);
+        GI.evtMgr.On(9001, b, null, 0);
+        GI.evtMgr.On(9001, c, null, 5);
+        GI.evtMgr.Once(9001, (v, p) => log.Add("once"), null, 1);
+        GI.evtMgr.On(9001, a, "?", -10);   // already there: keeps its slot, takes the new param
+        GI.evtMgr.Event(9001, 1);
+        GI.evtMgr.Event(9001, 2);
         Assert.Equal(new[] { "b", "once", "a1?", "b", "a2?" }, log);
 
         // A listener put back in the pool is handed out again live: the next dispatch's cleanup must keep it.
-        UB.evtMgr.Off(9001, a);
-        UB.evtMgr.Off(9001, b);
+        GI.evtMgr.Off(9001, a);
+        GI.evtMgr.Off(9001, b);
         log.Clear();
-        EvtData reused = UB.evtMgr.On(9002, c);
+        EvtData reused = GI.evtMgr.On(9002, c);
         Assert.False(reused.isClear);
-        UB.evtMgr.Once(9002, (v, p) => log.Add("once"));
-        UB.evtMgr.Event(9002);
-        UB.evtMgr.Event(9002);
+        GI.evtMgr.Once(9002, (v, p) => log.Add("once"));
+        GI.evtMgr.Event(9002);
+        GI.evtMgr.Event(9002);
         Assert.Equal(new[] { "c", "once", "c" }, log);
-        UB.evtMgr.Off(9002, c);
+        GI.evtMgr.Off(9002, c);
     }
 
     [Fact]
     public void FetchReturnsTheProvidersValue()
     {
         Up();
-        UB.evtMgr.OnFetch(9003, (v, p) => (int)v + (int)p, 1);
-        Assert.Equal(42, UB.evtMgr.Fetch(9003, 41));
-        UB.evtMgr.OnFetch(9003, (v, p) => "again", null);   // a repeat replaces the provider
-        Assert.Equal("again", UB.evtMgr.Fetch(9003));
-        UB.evtMgr.OffFetch(9003);
-        Assert.Null(UB.evtMgr.Fetch(9003, 1));
+        GI.evtMgr.OnFetch(9003, (v, p) => (int)v + (int)p, 1);
+        Assert.Equal(42, GI.evtMgr.Fetch(9003, 41));
+        GI.evtMgr.OnFetch(9003, (v, p) => "again", null);   // a repeat replaces the provider
+        Assert.Equal("again", GI.evtMgr.Fetch(9003));
+        GI.evtMgr.OffFetch(9003);
+        Assert.Null(GI.evtMgr.Fetch(9003, 1));
     }
 
     [Fact]
     public void TimersRunOnThePlayerLoop()
     {
         Up();
-        var t = UB.timerMgr;
+        var t = GI.timerMgr;
         int once = 0, loop = 0, frames = 0;
         t.DoOnce(0.1f, (a, dt) => once++);
         object key = t.DoLoop(0.03f, (a, dt) => loop++, null, 0, false);
@@ -95,11 +95,11 @@ public class FrameworkTests
     public void PoolHandsOutRecycledObjectsOnce()
     {
         Up();
-        var first = UB.objPool.GetObj<Counted>();
+        var first = GI.objPool.GetObj<Counted>();
         first.Dispose();
         first.Dispose();                                 // a second recycle is ignored
-        var again = UB.objPool.GetObj<Counted>();
-        var fresh = (Counted)UB.objPool.GetObj(typeof(Counted));
+        var again = GI.objPool.GetObj<Counted>();
+        var fresh = (Counted)GI.objPool.GetObj(typeof(Counted));
         Assert.Same(first, again);
         Assert.NotSame(first, fresh);
         Assert.Equal((2, 1), (again.uses, again.resets));
@@ -240,6 +240,7 @@ public class FrameworkTests
     [Fact]
     public void BundlesLoadWithTheirDependsAndUnloadAtZeroReferences()
     {
+        Up();
         var dir = Path.Combine(Path.GetTempPath(), "fw-res-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(dir, "ui"));
         void Bundle(string name, params (string file, string text)[] files)
@@ -256,7 +257,6 @@ public class FrameworkTests
         {
             Application.platform = RuntimePlatform.Android;   // the data folder is then persistentDataPath
             Application.persistentDataPath = dir;
-            Up();
             var res = new GResMgr();
             UB.resMgr = res;
             res.Init();

@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -14,10 +19,11 @@ public static class TestEnv
     public static string Root { get; private set; }
     static bool s_Booted;
 
-    static string FindSrc()
+    static string FindSrc([System.Runtime.CompilerServices.CallerFilePath] string here = "")
     {
-        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-            if (File.Exists(Path.Combine(d.FullName, "src", "Game.csproj"))) return Path.Combine(d.FullName, "src");
+        foreach (var start in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(here) })
+            for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
+                if (File.Exists(Path.Combine(d.FullName, "src", "Game.csproj"))) return Path.Combine(d.FullName, "src");
         throw new DirectoryNotFoundException("src/Game.csproj");
     }
 
@@ -52,6 +58,22 @@ public static class TestEnv
         return port;
     }
 
+    /// <summary>Runs the example in its own process as the README's start does, on MakeApp's folder; extra options
+    /// follow the defaults (a later option wins). Returns stdout and stderr.</summary>
+    public static string RunHost(string root, int frames = 150, params string[] extra)
+    {
+        var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (var a in new[] { typeof(Host).Assembly.Location, "--dataPath", Path.Combine(root, "app", "Assets"), "--persistentDataPath", Path.Combine(root, "persist"), "--frames", frames.ToString() })
+            psi.ArgumentList.Add(a);
+        foreach (var a in extra) psi.ArgumentList.Add(a);
+        using var p = Process.Start(psi);
+        var output = p.StandardOutput.ReadToEndAsync();
+        var errors = p.StandardError.ReadToEnd();
+        Assert.True(p.WaitForExit(60000));
+        Assert.Equal(0, p.ExitCode);
+        return output.Result + errors;
+    }
+
     public static void Boot()
     {
         if (s_Booted) return;
@@ -66,4 +88,61 @@ public static class TestEnv
         }
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GameStart>());
     }
+}
+
+/// <summary>A tiny static file server on a free 127.0.0.1 port serving Dir: GET, HTTP Range (bytes=N-), 404, 416.
+/// The first GET of CutOnce sends half its body and drops the connection. Log has each request's path (and range start).</summary>
+public sealed class CdnServer : IDisposable
+{
+    readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);
+    public string Dir { get; } = Directory.CreateTempSubdirectory("cdn-").FullName;
+    public string Url { get; }
+    public string CutOnce;
+    public readonly List<string> Log = new List<string>();
+
+    public CdnServer()
+    {
+        m_Listener.Start();
+        Url = $"http://127.0.0.1:{((IPEndPoint)m_Listener.LocalEndpoint).Port}/";
+        new System.Threading.Thread(() =>
+        {
+            try { while (true) { var c = m_Listener.AcceptTcpClient(); System.Threading.ThreadPool.QueueUserWorkItem(_ => Serve(c)); } }
+            catch (SocketException) { } // stopped
+        }) { IsBackground = true }.Start();
+    }
+
+    public void Put(string path, byte[] bytes)
+    {
+        var f = Path.Combine(Dir, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(f));
+        File.WriteAllBytes(f, bytes);
+    }
+    public void Put(string path, string text) => Put(path, Encoding.UTF8.GetBytes(text));
+
+    void Serve(TcpClient client)
+    {
+        using (client)
+        using (var stream = client.GetStream())
+        {
+            var reader = new StreamReader(stream, Encoding.ASCII);
+            var first = reader.ReadLine();
+            if (first == null) return;
+            string path = "/" + string.Join("/", first.Split(' ')[1].Split('?')[0].Split('/', StringSplitOptions.RemoveEmptyEntries)), line;
+            long from = 0;
+            while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+                if (line.StartsWith("Range: bytes=", StringComparison.OrdinalIgnoreCase)) from = long.Parse(line.Substring(13).Split('-')[0]);
+            lock (Log) Log.Add(from > 0 ? path + " from " + from : path);
+            var file = Path.Combine(Dir, path.Substring(1));
+            var all = File.Exists(file) ? File.ReadAllBytes(file) : null;
+            string status = all == null ? "404 Not Found" : from > 0 && from >= all.Length ? "416 Range Not Satisfiable" : from > 0 ? "206 Partial Content" : "200 OK";
+            var body = status[0] == '2' ? all.AsSpan((int)from) : Span<byte>.Empty;
+            var head = $"HTTP/1.1 {status}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n"
+                + (from > 0 && body.Length > 0 ? $"Content-Range: bytes {from}-{all.Length - 1}/{all.Length}\r\n" : "") + "\r\n";
+            stream.Write(Encoding.ASCII.GetBytes(head));
+            if (path == CutOnce) { CutOnce = null; body = body.Slice(0, body.Length / 2); }
+            stream.Write(body);
+        }
+    }
+
+    public void Dispose() => m_Listener.Stop();
 }

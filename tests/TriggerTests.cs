@@ -49,38 +49,38 @@ public class TriggerTests
 
         var role = Spawn<ModelObject>(901, Body("role", Vector3.zero));
         role.AddUComp<CharacterController>();
-        role.position = new Vector3(0, 0, 50);
+        role.position = new Vector3(0, 500, 50);
         GI.soMgr.mainRole = role;
         var trapSo = Spawn<ModelObject>(902, Body("trap", Vector3.zero));
         trapSo.evtCtrl.On(ids[6], cbs[6]);
         trapSo.evtCtrl.On(ids[7], cbs[7]);
         var monster = Spawn<ModelObject>(903, Body("monster", Vector3.zero));
         monster.mainBody.AddComponent<SphereCollider>();
-        monster.position = new Vector3(80, 0, 50);
+        monster.position = new Vector3(80, 500, 50);
         var creature = Spawn<ModelObject>(904, Body("creature", Vector3.zero));
         creature.mainBody.AddComponent<BoxCollider>();
         creature.layer = 9;
-        creature.position = new Vector3(100, 0, 0);
-        var ground = Body("ground", new Vector3(100, -3, 0), 8);
+        creature.position = new Vector3(100, 500, 0);
+        var ground = Body("ground", new Vector3(100, 497, 0), 8);
         ground.AddComponent<BoxCollider>().size = new Vector3(10, 1, 10);
 
         int c2m = 0; Vector3? barrierHit = null; var bulletHits = new List<int>(); int groundHits = 0;
-        new GameObject("c2m").AddComponent<Col2MainRoleComp>().Init(Vector3.zero, 1f);
+        new GameObject("c2m").AddComponent<Col2MainRoleComp>().Init(new Vector3(0, 500, 0), 1f);
         Object.FindObjectOfType<Col2MainRoleComp>().SetCallback(() => c2m++);
-        new GameObject("gen").AddComponent<GenMonsterTriggerComp>().Init(7, 0.5f, new Vector3(20, 0, 0), 2f, 2f);
-        new GameObject("task").AddComponent<TaskChapterTriggerComp>().Init(8, 0.2f, new Vector3(40, 0, 0), 1f);
-        var barrierGo = Body("barrier", new Vector3(60, 0, 0));
+        new GameObject("gen").AddComponent<GenMonsterTriggerComp>().Init(7, 0.5f, new Vector3(20, 500, 0), 2f, 2f);
+        new GameObject("task").AddComponent<TaskChapterTriggerComp>().Init(8, 0.2f, new Vector3(40, 500, 0), 1f);
+        var barrierGo = Body("barrier", new Vector3(60, 500, 0));
         barrierGo.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
         var barrier = barrierGo.AddComponent<BarrierColliderComp>();
         barrier.Init();
         barrier.SetCallback(p => barrierHit = p);
-        new GameObject("trapTrigger").AddComponent<TrapTriggerComp>().Init(trapSo, new Vector3(80, 0, 0), 1f);
+        new GameObject("trapTrigger").AddComponent<TrapTriggerComp>().Init(trapSo, new Vector3(80, 500, 0), 1f);
         var bullet = new GameObject("bullet").AddComponent<BulletColliderComp>();
-        bullet.transform.position = new Vector3(100, 0, 5);
+        bullet.transform.position = new Vector3(100, 500, 5);
         bullet.Init(0.5f, 0, 0, 0);
         bullet.SetCallback(id => bulletHits.Add(id), () => groundHits++);
 
-        void Go(float x, float z, int frames) { role.position = new Vector3(x, 0, z); EngineLoop.RunFrames(frames); }
+        void Go(float x, float z, int frames) { role.position = new Vector3(x, 500, z); EngineLoop.RunFrames(frames); }
         Go(0, 0, 2);
         Assert.Equal(1, c2m);
         Go(20, 0, 2);
@@ -93,15 +93,15 @@ public class TriggerTests
         Go(40, 0, 2); Go(40, 50, 2); Go(40, 0, 15);
         Assert.Equal(new[] { (ids[3], (object)8), (ids[4], 8), (ids[3], 8), (ids[5], 8) }, got);
         Go(61.2f, 0, 2);
-        Assert.True((barrierHit.Value - new Vector3(60.7f, 0, 0)).magnitude < 1e-4f);
+        Assert.True((barrierHit.Value - new Vector3(60.7f, 500, 0)).magnitude < 1e-4f);
         Go(0, 50, 1);
 
         got.Clear();
-        monster.position = new Vector3(80, 0, 0); EngineLoop.RunFrames(2);
-        monster.position = new Vector3(80, 0, 50); EngineLoop.RunFrames(2);
+        monster.position = new Vector3(80, 500, 0); EngineLoop.RunFrames(2);
+        monster.position = new Vector3(80, 500, 50); EngineLoop.RunFrames(2);
         Assert.Equal(new[] { (ids[6], (object)903), (ids[7], 903) }, got);
-        bullet.transform.position = new Vector3(100, 0, 0); EngineLoop.RunFrames(2);
-        bullet.transform.position = new Vector3(100, -3, 0); EngineLoop.RunFrames(2);
+        bullet.transform.position = new Vector3(100, 500, 0); EngineLoop.RunFrames(2);
+        bullet.transform.position = new Vector3(100, 497, 0); EngineLoop.RunFrames(2);
         Assert.Equal(new[] { 904 }, bulletHits);
         Assert.Equal(1, groundHits);
 

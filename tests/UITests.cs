@@ -84,7 +84,7 @@ public class UITests
         Write(data + "ui/panels/uitestpanel", Zip(("UITestPanel.prefab", Encoding.UTF8.GetBytes("UITestPanel: RectTransform\n  title: RectTransform\n"))));
         Write(data + "ui/uitestcommon", Zip(("common.txt", Encoding.UTF8.GetBytes("x"))));
         Write(data + "ui/spriteatlas/uitesticons", Zip(("UITestIcons.spriteatlas", Encoding.UTF8.GetBytes("sword 0 0 32 32\nshield 32 0 32 32\n"))));
-        Write(data + "ui/texture/uitestbg", Zip(("uitestbg.png", png)));
+        Write(data + "ui/texture/uitestbg", Zip(("UITestBg.png", png)));
         File.AppendAllText(data + GameConst.PrefabDependsFileName, "\nui/panels/uitestpanel:ui/uitestcommon\n");
         File.AppendAllText(data + GameConst.AbContainsAssets, "\nUI/Texture/UITestBg.png:ui/texture/uitestbg\n");
         GI.resMgr.Init();
@@ -109,7 +109,7 @@ public class UITests
         Assert.Null(tex);                                         // textures load on a later frame
         EngineLoop.RunFrames(2);
         Assert.Equal(64, tex.width);
-        Assert.Equal("uitestbg", tex.name);
+        Assert.Equal("UITestBg", tex.name);
 
         UIResouse.UnLoadUIPrefab("UI/Panels/UITestPanel");
         foreach (var id in new[] { "ui/panels/uitestpanel", "ui/uitestcommon", "ui/spriteatlas/uitesticons", "ui/texture/uitestbg" })

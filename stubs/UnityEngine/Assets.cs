@@ -29,6 +29,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type type)
         {
+            if (File.Exists(Application.dataPath)) return LoadFromApk(path, type);
             string full = Path.Combine(Application.dataPath, "Resources", path);
             string dir = Path.GetDirectoryName(full), name = Path.GetFileName(full);
             if (!Directory.Exists(dir)) return null;
@@ -39,6 +40,26 @@ namespace UnityEngine
                     s_Loaded[file] = obj = AssetFiles.Read(name, Path.GetExtension(file), File.ReadAllBytes(file));
                 if (type.IsInstanceOfType(obj)) return obj;
             }
+            return null;
+        }
+
+        /// <summary>When dataPath is an APK (a zip), Resources are its entries under assets/bin/Data/Resources/.</summary>
+        static Object LoadFromApk(string path, Type type)
+        {
+            string prefix = "assets/bin/Data/Resources/" + path + ".";
+            using (var zip = ZipFile.OpenRead(Application.dataPath))
+                foreach (var entry in zip.Entries.Where(e => e.FullName.StartsWith(prefix, StringComparison.Ordinal)).OrderBy(e => e.FullName, StringComparer.Ordinal))
+                {
+                    string key = Application.dataPath + "!/" + entry.FullName;
+                    if (!s_Loaded.TryGetValue(key, out var obj) || obj == null)
+                        using (var s = entry.Open())
+                        using (var ms = new MemoryStream())
+                        {
+                            s.CopyTo(ms);
+                            s_Loaded[key] = obj = AssetFiles.Read(Path.GetFileName(path), Path.GetExtension(entry.FullName), ms.ToArray());
+                        }
+                    if (type.IsInstanceOfType(obj)) return obj;
+                }
             return null;
         }
     }

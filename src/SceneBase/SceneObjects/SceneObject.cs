@@ -93,6 +93,7 @@ namespace SceneBase.SceneObjects
         /// </summary>
         public override void ResetData()
         {
+            RemoveAllComponents();
             m_vWorldForwardY = 0;
             eulerAnglesY = 0;
 
@@ -131,6 +132,7 @@ namespace SceneBase.SceneObjects
         /// </summary>
         public override void GiveUp()
         {
+            RemoveAllComponents();
             DestroyRenderObj();
             DiposeEvt();
 
