@@ -54,8 +54,12 @@ public class HttpRequest
                     return;
                 }
                 response.EnsureSuccessStatusCode();
-                if (response.StatusCode != HttpStatusCode.PartialContent)
-                    have = 0; // the server sent the whole file: start over
+                if (response.StatusCode != HttpStatusCode.PartialContent && have > 0)
+                {
+                    // the server sent the whole file: start over, taking back the bytes counted before
+                    onProgress?.Invoke(data, (int)-have);
+                    have = 0;
+                }
                 long total = have + (response.Content.Headers.ContentLength ?? 0);
                 var dir = Path.GetDirectoryName(savePath);
                 if (!string.IsNullOrEmpty(dir))

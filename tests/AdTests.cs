@@ -74,4 +74,36 @@ public class AdTests
         EngineLoop.RunUntil(() => ad.CheckAdStatus().Contains("\"isReady\":true"));
         Assert.Contains("\"isReady\":true", ad.CheckAdStatus());
     }
+
+    [Fact]
+    public void PlatformMessagesBecomeEventsAndCallsReachTheActivity()
+    {
+        TestEnv.Boot();
+        object got = null;
+        EvtCallback cb = (v, p) => got = v;
+        var logs = new List<string>();
+        System.Action<LogType, string> log = (t, m) => logs.Add(m);
+        GI.evtMgr.On(12, cb);
+        Debug.onLog += log;
+        try
+        {
+            GI.platformMgr.OnRecvPlatformMsg("12|a|b");
+            Assert.Equal("a|b", got);
+            got = null;
+            GI.platformMgr.OnRecvPlatformMsg("nobar");
+            GI.platformMgr.OnRecvPlatformMsg("x|1");
+            Assert.Null(got);
+            Assert.Contains(logs, l => l.EndsWith("valid msg1: nobar"));
+            Assert.Contains(logs, l => l.EndsWith("valid msg2: x|1"));
+            GI.platformMgr.CallMethod("Vibrate");
+            GI.platformMgr.CallMethod("Share", "hi");
+            Assert.Contains(logs, l => l.EndsWith("currentActivity.Call Vibrate()"));
+            Assert.Contains(logs, l => l.EndsWith("currentActivity.Call Share(hi)"));
+        }
+        finally
+        {
+            Debug.onLog -= log;
+            GI.evtMgr.Off(12, cb);
+        }
+    }
 }

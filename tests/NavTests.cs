@@ -121,7 +121,6 @@ public class NavTests
         EngineLoop.RunFrames(20);
         Assert.Equal(1, arrived);
         Near(new Vector3(1, 0, 5), role.position);
-        role.RemoveComponent("RoleFollowComp");
         Free(role);
     }
 
@@ -215,7 +214,6 @@ public class NavTests
         Assert.Empty(Xs(false));
         guide.Stop();
         Assert.All(bodies, b => Assert.False(b.activeSelf));
-        so.RemoveComponent("PathGuideComp");
         Free(so);
     }
 

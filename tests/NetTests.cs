@@ -35,20 +35,20 @@ public class NetTests
         Update(cdn, ("lua/lua1/LuaInit.lua", Shipped + "\nprint('[lua] updated')\n"), ("lua/lua1/Extra.lua", "return 42\n"));
         var root = TestEnv.MakeApp(cdn.Url);
         var data = Path.Combine(root, "1.clientData");
-        var run = TestEnv.RunHost(root);
+        var run = TestEnv.RunHost(root, 100);
         Assert.Contains("[host] progress 100", run);
         Assert.Contains("[lua] updated", run);
         Assert.Equal("return 42\n", File.ReadAllText(Path.Combine(data, "lua/lua1/Extra.lua")));
         Assert.Equal(File.ReadAllText(Path.Combine(cdn.Dir, "update_all/files.txt")), File.ReadAllText(Path.Combine(data, "files.txt")));
 
         cdn.Log.Clear();
-        run = TestEnv.RunHost(root);
+        run = TestEnv.RunHost(root, 100);
         Assert.Contains("不需要更新", run);
         Assert.Contains("[lua] updated", run);
         Assert.DoesNotContain(cdn.Log, p => p.StartsWith("/update_all/lua/"));
 
         cdn.Dispose();
-        run = TestEnv.RunHost(root);
+        run = TestEnv.RunHost(root, 100);
         Assert.Contains("[host] progress 100 更新失败", run);
         Assert.Contains("[lua] updated", run);
     }

@@ -5,8 +5,19 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-public class RenderTests
+public class RenderTests : System.IDisposable
 {
+    readonly List<GameObject> made = new List<GameObject>();
+    Camera[] mains = new Camera[0];
+
+    /// <summary>Objects of a test go when it ends; the booted scene's main cameras get their tag back.</summary>
+    GameObject New(string name, int layer = 0) { var go = new GameObject(name) { layer = layer }; made.Add(go); return go; }
+    public void Dispose()
+    {
+        foreach (var go in made) Object.DestroyImmediate(go);
+        foreach (var c in mains) c.tag = "MainCamera";
+    }
+
     static void Near(Vector3 want, Vector3 got, float eps = 1e-3f) => Assert.True((want - got).magnitude < eps, $"want {want} got {got}");
 
     static Material Mat(Color c) { var m = new Material(Shader.Find("Standard")); m.color = c; return m; }
@@ -14,8 +25,7 @@ public class RenderTests
     [Fact]
     public void PostEffect_OutlineGreyAndScreenGrey()
     {
-        EngineLoop.Reset();
-        var camGo = new GameObject("cam");
+        var camGo = New("cam");
         camGo.SetActive(false);
         var cam = camGo.AddComponent<Camera>();
         cam.targetTexture = new RenderTexture(Screen.width, Screen.height, 0);
@@ -24,9 +34,9 @@ public class RenderTests
         fx.outlineShader = Shader.Find("Custom/Outline");
         fx.grayShader = Shader.Find("Custom/Gray");
         camGo.SetActive(true);
-        var box = new GameObject("box");
+        var box = New("box");
         box.AddComponent<MeshRenderer>().sharedMaterial = Mat(Color.red);
-        var part = new GameObject("part");
+        var part = New("part");
         part.transform.SetParent(box.transform);
         part.AddComponent<MeshRenderer>().sharedMaterial = Mat(Color.blue);
 
@@ -62,11 +72,10 @@ public class RenderTests
     [Fact]
     public void Lines_SineWave3DAndBezierFollower()
     {
-        EngineLoop.Reset();
-        var head = new GameObject("head");
-        var tail = new GameObject("tail");
+        var head = New("head");
+        var tail = New("tail");
         tail.transform.position = new Vector3(10, 0, 0);
-        var line = new GameObject("line").AddComponent<LineRenderController>();
+        var line = New("line").AddComponent<LineRenderController>();
         line.Head = head; line.Tail = tail; line.lineRenderInsideCount = 3;
         EngineLoop.RunFrames(1);
         var lr = line.GetComponent<LineRenderer>();
@@ -85,8 +94,8 @@ public class RenderTests
         }
 
         var pts = new[] { Vector3.zero, new Vector3(5, 10, 0), new Vector3(10, 0, 0) }
-            .Select(p => { var t = new GameObject("cp").transform; t.position = p; return t; }).ToArray();
-        var bezier = new GameObject("bezier").AddComponent<Bezier>();
+            .Select(p => { var t = New("cp").transform; t.position = p; return t; }).ToArray();
+        var bezier = New("bezier").AddComponent<Bezier>();
         bezier.controlPoints = pts; bezier.k = 0.5f;
         EngineLoop.RunFrames(1);
         var blr = bezier.GetComponent<LineRenderer>();
@@ -100,24 +109,23 @@ public class RenderTests
     [Fact]
     public void SmallComps_GizmoSpinDayNightMorphDepth()
     {
-        EngineLoop.Reset();
-        var gizmo = new GameObject("gizmo").AddComponent<DebugGizmoComp>();
+        var gizmo = New("gizmo").AddComponent<DebugGizmoComp>();
         gizmo.SetColor(Color.green);
         gizmo.DrawRect(Vector3.zero, Vector3.right, new Vector3(1, 0, 1), Vector3.forward);
-        var spin = new GameObject("spin").AddComponent<AutoRotateComp>();
+        var spin = New("spin").AddComponent<AutoRotateComp>();
         spin.speed = 90;
-        var camp = new GameObject("camp").AddComponent<CampDayNightComp>();
+        var camp = New("camp").AddComponent<CampDayNightComp>();
         var mats = new[] { Mat(Color.white), Mat(Color.gray) };
         foreach (var m in mats)
         {
-            var child = new GameObject("house");
+            var child = New("house");
             child.transform.SetParent(camp.transform);
             child.AddComponent<MeshRenderer>().sharedMaterial = m;
         }
-        var bubbleGo = new GameObject("bubble");
+        var bubbleGo = New("bubble");
         var skin = bubbleGo.AddComponent<SkinnedMeshRenderer>();
         bubbleGo.AddComponent<AQUAS_BubbleMorph>().tTarget = 1;
-        var depthCam = new GameObject("depthCam").AddComponent<Camera>();
+        var depthCam = New("depthCam").AddComponent<Camera>();
         var aquas = depthCam.gameObject.AddComponent<AQUAS_Camera>();
 
         camp.range = 0.7f;
@@ -138,16 +146,20 @@ public class RenderTests
         Assert.Equal(90f, spin.transform.eulerAngles.y, 2);
     }
 
-    /// <summary>Booted game: Camera.main, an EventSystem (a new one is returned to be destroyed), and a log of the ids
+    /// <summary>Booted game with its own main camera far from other tests' objects, an EventSystem, and a log of the ids
     /// raised on GI.evtMgr.</summary>
-    static (Camera cam, List<(int id, object value)> log, GameObject es) BootScene(params int[] ids)
+    (Camera cam, List<(int id, object value)> log) BootScene(params int[] ids)
     {
         TestEnv.Boot();
-        var cam = Camera.main ?? new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
-        var es = EventSystem.current == null ? new GameObject("EventSystem").AddComponent<EventSystem>().gameObject : null;
+        mains = Object.FindObjectsOfType<Camera>().Where(c => c.CompareTag("MainCamera")).ToArray();
+        foreach (var c in mains) c.tag = "Untagged";
+        var cam = New("renderCam").AddComponent<Camera>();
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(5000, 0, 0);
+        if (EventSystem.current == null) New("EventSystem").AddComponent<EventSystem>();
         var log = new List<(int, object)>();
         foreach (var id in ids) GI.evtMgr.On(id, (v, p) => log.Add((id, v)));
-        return (cam, log, es);
+        return (cam, log);
     }
 
     static void Press(Vector3 screen, bool held, params Touch[] touches)
@@ -161,17 +173,17 @@ public class RenderTests
     [Fact]
     public void EarthDrag_DragTurnsTapSnapsUnknownLogs()
     {
-        var (cam, log, es) = BootScene(3006, 3008);
-        var earth = new GameObject("earth");
+        var (cam, log) = BootScene(3006, 3008);
+        var earth = New("earth");
         earth.transform.position = cam.transform.position + cam.transform.forward * 20;
         earth.AddComponent<SphereCollider>().radius = 3;
-        var area = new GameObject("area");
+        var area = New("area");
         area.transform.SetParent(earth.transform, false);
-        var region = new GameObject("region_2");
+        var region = New("region_2");
         region.transform.SetParent(area.transform, false);
         region.transform.localPosition = new Vector3(2, 0, -4);
         region.AddComponent<BoxCollider>();
-        new GameObject("region_1").transform.SetParent(area.transform, false);
+        New("region_1").transform.SetParent(area.transform, false);
         var drag = earth.AddComponent<EarthDragComp>();
         drag.onInit(new[] { 30f, 120f });
         EngineLoop.RunFrames(1);
@@ -201,22 +213,20 @@ public class RenderTests
         Debug.onLog -= onLog;
         Assert.Contains(errors, m => m.Contains("nowhere"));
         Assert.Equal(30f, earth.transform.eulerAngles.y, 2);
-        Object.Destroy(earth); Object.Destroy(es);
-        EngineLoop.RunFrames(1);
     }
 
     [Fact]
     public void AOWDrag_FollowsGroundAndRaisesScaleEvents()
     {
-        var (cam, log, es) = BootScene(Game.EventType.OnClickDown, Game.EventType.OnDraging, Game.EventType.OnClickUp, Game.EventType.Scale, Game.EventType.TouchScale);
+        var (cam, log) = BootScene(Game.EventType.OnClickDown, Game.EventType.OnDraging, Game.EventType.OnClickUp, Game.EventType.Scale, Game.EventType.TouchScale);
         var ahead = cam.transform.position + cam.transform.forward * 20;
-        var ground = new GameObject("ground") { layer = LayerMask.NameToLayer("Ground") };
+        var ground = New("ground", LayerMask.NameToLayer("Ground"));
         ground.transform.position = ahead + new Vector3(0, -5.5f, 0);
         ground.AddComponent<BoxCollider>().size = new Vector3(200, 1, 200);
-        var unit = new GameObject("unit") { layer = LayerMask.NameToLayer("DummyCol") };
+        var unit = New("unit", LayerMask.NameToLayer("DummyCol"));
         unit.transform.position = ahead + new Vector3(0, -4.5f, 0);
         unit.AddComponent<BoxCollider>();
-        var drag = new GameObject("drag").AddComponent<Game.AOWDrag>();
+        var drag = New("drag").AddComponent<Game.AOWDrag>();
         EngineLoop.RunFrames(1);
 
         Vector3 GroundAt(Vector3 screen) { var r = cam.ScreenPointToRay(screen); return r.GetPoint((ahead.y - 5 - r.origin.y) / r.direction.y); }
@@ -238,18 +248,16 @@ public class RenderTests
         Press(moved, false, new Touch { fingerId = 0, position = new Vector2(50, 100), phase = TouchPhase.Moved }, new Touch { fingerId = 1, position = new Vector2(200, 100), phase = TouchPhase.Stationary });
         Input.touches = null;
         Assert.Equal(new (int, object)[] { (Game.EventType.Scale, 0.1f), (Game.EventType.TouchScale, 0f), (Game.EventType.TouchScale, 50f) }, log);
-        Object.Destroy(drag.gameObject); Object.Destroy(unit); Object.Destroy(ground); Object.Destroy(es);
-        EngineLoop.RunFrames(1);
     }
 
     [Fact]
     public void Spine_PlaySetsTrackZeroAndClipTimeIsDuration()
     {
-        EngineLoop.Reset();
         var data = new Spine.SkeletonData();
         data.Animations.Add(new Spine.Animation("idle", 1.5f));
         data.Animations.Add(new Spine.Animation("run", 0.8f));
-        var go = new GameObject("spine", typeof(RectTransform));
+        var go = New("spine");
+        go.AddComponent<RectTransform>();
         var graphic = go.AddComponent<SkeletonGraphic>();
         graphic.skeletonDataAsset = new SkeletonDataAsset { skeletonData = data };
         var spine = go.AddComponent<SpineController>();

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -10,13 +8,11 @@ public class UITextTests
 {
     static readonly Color32 Red = new Color32(255, 0, 0, 255), Blue = new Color32(0, 0, 255, 255);
 
-    static string SrcDir([CallerFilePath] string file = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", "src"));
-
     /// <summary>A label in a fresh scene, size 300x40, font size 20 (glyphs 10x20), upper left; one frame runs Start and the rebuild.</summary>
     static T Label<T>(string text, float height = 40f) where T : Text
     {
+        TestEnv.Boot();
         EngineLoop.Reset();
-        Application.dataPath = SrcDir();
         var t = new GameObject("label").AddComponent<T>();
         t.rectTransform.sizeDelta = new Vector2(300f, height);
         t.fontSize = 20;

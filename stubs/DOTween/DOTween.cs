@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): the one tween the game uses, Image.DOFillAmount, moving the value linearly
+// Stand-in for DOTween (DG.Tweening): the one tween the game uses, Image.DOFillAmount, moving the value
 // to its end over the player loop's frames with DOTween's default ease (out-quad).
 using System;
 using System.Collections.Generic;

@@ -38,7 +38,7 @@ namespace LuaInterface
     /// functions never raise Lua errors themselves (a longjmp must not cross managed frames): they
     /// return an error marker and a Lua-side wrapper raises it.
     /// </summary>
-    public class LuaState : IDisposable
+    public class LuaState
     {
         const string Prelude = @"
 local ERR = {}
@@ -391,12 +391,6 @@ return H";
             delegates[key] = d;
             delegateFuncs[d] = f;
             return d;
-        }
-
-        public void Dispose()
-        {
-            if (!states.Remove(lua.Handle)) return;
-            lua.Close();
         }
     }
 }

@@ -147,7 +147,7 @@ namespace LuaInterface
 
         public virtual void Dispose()
         {
-            if (reference > 0 && state.lua.Handle != IntPtr.Zero) state.lua.Unref(LuaRegistry.Index, reference);
+            if (reference > 0) state.lua.Unref(LuaRegistry.Index, reference);
             reference = 0;
         }
     }

@@ -12,7 +12,6 @@ namespace UnityEngine.AI
     public struct NavMeshHit
     {
         public Vector3 position { get; set; }
-        public float distance { get; set; }
     }
 
     public struct NavMeshTriangulation
@@ -47,7 +46,7 @@ namespace UnityEngine.AI
             {
                 var p = ClosestOnTriangle(sourcePosition, s_Vertices[s_Indices[i]], s_Vertices[s_Indices[i + 1]], s_Vertices[s_Indices[i + 2]]);
                 float d = Vector3.Distance(p, sourcePosition);
-                if (d < best) { best = d; hit = new NavMeshHit { position = p, distance = d }; }
+                if (d < best) { best = d; hit = new NavMeshHit { position = p }; }
             }
             if (best <= maxDistance) return true;
             hit = default;

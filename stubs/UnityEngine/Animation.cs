@@ -16,7 +16,6 @@ namespace UnityEngine
         /// <summary>Seconds; the host or a test gives it (there are no curves here).</summary>
         public float length { get; set; }
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
     }
 
     public class AnimationState
@@ -61,7 +60,6 @@ namespace UnityEngine
 
         public AnimationState this[string name] => m_States.FirstOrDefault(s => !s.m_Queued && s.name == name);
         public bool isPlaying => m_States.Any(s => s.enabled);
-        public bool IsPlaying(string name) => m_States.Any(s => s.enabled && (s.name == name || s.m_Queued && s.name == name + " - Queued Clone"));
         public IEnumerator GetEnumerator() => m_States.ToArray().GetEnumerator();
 
         public void AddClip(AnimationClip clip, string newName)
@@ -72,11 +70,9 @@ namespace UnityEngine
         public void RemoveClip(AnimationClip clip) { foreach (var s in m_States.Where(s => s.clip == clip).ToArray()) Remove(s); }
         public void RemoveClip(string clipName) { foreach (var s in m_States.Where(s => s.name == clipName).ToArray()) Remove(s); }
         public AnimationClip GetClip(string name) => this[name]?.clip;
-        public int GetClipCount() => m_States.Count(s => !s.m_Queued);
 
         /// <summary>Plays the default clip.</summary>
         public bool Play() => clip != null && Play(clip.name);
-        public bool Play(PlayMode mode) => clip != null && Play(clip.name, mode);
         /// <summary>No blending: the others (of the layer, or all) stop; a state already playing is not rewound.</summary>
         public bool Play(string animation, PlayMode mode = PlayMode.StopSameLayer)
         {
@@ -105,7 +101,6 @@ namespace UnityEngine
             return q;
         }
         public void Stop() { foreach (var s in m_States.ToArray()) Stop(s); }
-        public void Stop(string name) { var s = this[name]; if (s != null) Stop(s); }
 
         void FadeIn(AnimationState s, float fadeLength, PlayMode mode)
         {

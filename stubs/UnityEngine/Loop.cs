@@ -131,14 +131,11 @@ namespace UnityEngine
                 if (d.at <= Time.time + 1e-5f) { s_ToDestroy.Remove(d); d.obj.DestroyNow(); }
         }
 
-        /// <summary>Destroys every object and resets the clock: a fresh scene.</summary>
+        /// <summary>A fresh scene, as a scene load leaves it: every root not kept by DontDestroyOnLoad is destroyed; the clock runs on.</summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.s_All.ToArray()) if (go.transform.parent == null) go.DestroyNow();
-            GameObject.s_All.Clear();
-            s_Behaviours.Clear(); s_Coroutines.Clear(); s_ToDestroy.Clear(); s_Invokes.Clear();
-            Time.time = Time.unscaledTime = Time.fixedTime = Time.deltaTime = 0f;
-            Time.frameCount = 0;
+            foreach (var go in GameObject.Roots()) if (!go.m_DontDestroy) go.DestroyNow();
+            s_ToDestroy.RemoveAll(d => d.obj == null);
         }
 
         static Behaviour[] Live() => s_Behaviours.Where(b => !b.m_Destroyed).ToArray();

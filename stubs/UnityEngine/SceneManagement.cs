@@ -4,24 +4,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name { get; internal set; }
-    }
-
     public static class SceneManager
     {
-        static Scene s_Active = new Scene { name = "" };
-        static readonly List<(string name, AsyncOperation op)> s_Loads = new List<(string, AsyncOperation)>();
+        static readonly List<AsyncOperation> s_Loads = new List<AsyncOperation>();
         static bool s_Hooked;
-
-        public static Scene GetActiveScene() => s_Active;
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             if (!s_Hooked) { s_Hooked = true; EngineLoop.onRender += Step; }
             var op = new AsyncOperation();
-            s_Loads.Add((sceneName, op));
+            s_Loads.Add(op);
             return op;
         }
 
@@ -32,8 +24,7 @@ namespace UnityEngine.SceneManagement
             foreach (var load in loads)
             {
                 foreach (var go in GameObject.Roots()) if (!go.m_DontDestroy) go.DestroyNow();
-                s_Active = new Scene { name = load.name };
-                load.op.Complete();
+                load.Complete();
             }
         }
     }
