@@ -13,11 +13,13 @@ using Xunit;
 
 public class UITests
 {
-    /// <summary>The booted program's UI root (1280x720 screen, reference 1280x720) and a main camera at (0,0,-10) facing +z.</summary>
+    /// <summary>The booted program's UI root (1280x720 screen, reference 1280x720) and a main camera at (0,0,-10) facing +z
+    /// (a new one when a scene load took the host's).</summary>
     static UIRoot Root()
     {
         TestEnv.Boot();
         Screen.width = 1280; Screen.height = 720;
+        if (Camera.main == null) new GameObject("uiTestCamera") { tag = "MainCamera" }.AddComponent<Camera>();
         Camera.main.transform.position = new Vector3(0, 0, -10);
         Camera.main.transform.rotation = Quaternion.identity;
         EngineLoop.RunFrames(1);
@@ -26,8 +28,7 @@ public class UITests
 
     static RectTransform Ui(string name, Transform parent)
     {
-        var go = MyUnity.CreateNewObject(name, parent);
-        return go.AddComponent<RectTransform>();
+        return MyUnity.CreateNewObject(name, parent).AddComponent<RectTransform>();
     }
 
     static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.05f, $"{expected} != {actual}");
@@ -59,19 +60,13 @@ public class UITests
         Root();
     }
 
-    static byte[] Zip(params (string name, byte[] data)[] entries)
+    /// <summary>A one-asset bundle in the data folder: a zip, the stand-in's bundle form.</summary>
+    static void Bundle(string id, string asset, byte[] data)
     {
-        var ms = new MemoryStream();
-        using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-            foreach (var (name, data) in entries)
-                using (var s = zip.CreateEntry(name).Open()) s.Write(data);
-        return ms.ToArray();
-    }
-
-    static void Write(string path, byte[] data)
-    {
+        var path = GameInit.m_DataPath + id;
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllBytes(path, data);
+        using (var zip = ZipFile.Open(path, ZipArchiveMode.Create))
+        using (var s = zip.CreateEntry(asset).Open()) s.Write(data);
     }
 
     [Fact]
@@ -79,12 +74,10 @@ public class UITests
     {
         var root = Root();
         string data = GameInit.m_DataPath;
-        var png = new byte[24];
-        new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 64, 0, 0, 0, 32 }.CopyTo(png, 0);
-        Write(data + "ui/panels/uitestpanel", Zip(("UITestPanel.prefab", Encoding.UTF8.GetBytes("UITestPanel: RectTransform\n  title: RectTransform\n"))));
-        Write(data + "ui/uitestcommon", Zip(("common.txt", Encoding.UTF8.GetBytes("x"))));
-        Write(data + "ui/spriteatlas/uitesticons", Zip(("UITestIcons.spriteatlas", Encoding.UTF8.GetBytes("sword 0 0 32 32\nshield 32 0 32 32\n"))));
-        Write(data + "ui/texture/uitestbg", Zip(("UITestBg.png", png)));
+        Bundle("ui/panels/uitestpanel", "UITestPanel.prefab", Encoding.UTF8.GetBytes("UITestPanel: RectTransform\n  title: RectTransform\n"));
+        Bundle("ui/uitestcommon", "common.txt", Encoding.UTF8.GetBytes("x"));
+        Bundle("ui/spriteatlas/uitesticons", "UITestIcons.spriteatlas", Encoding.UTF8.GetBytes("sword 0 0 32 32\nshield 32 0 32 32\n"));
+        Bundle("ui/texture/uitestbg", "UITestBg.png", new byte[] { 137, 80, 78, 71, 13, 10, 26, 10, 0, 0, 0, 13, 73, 72, 68, 82, 0, 0, 0, 64, 0, 0, 0, 32 });
         File.AppendAllText(data + GameConst.PrefabDependsFileName, "\nui/panels/uitestpanel:ui/uitestcommon\n");
         File.AppendAllText(data + GameConst.AbContainsAssets, "\nUI/Texture/UITestBg.png:ui/texture/uitestbg\n");
         GI.resMgr.Init();
@@ -264,12 +257,11 @@ public class UITests
         Near(new Vector3(2 * Unit, Unit), hp.localPosition);
         Assert.Equal(new Vector3(31, 5, -3), follower.transform.position);
         Assert.True(arrow.gameObject.activeSelf);
-        float x = 640 - 40 * 1.5f / (720f / 1280f);                  // pinned inside the right edge
-        Assert.Equal(x, arrow.localPosition.x, 3);
+        Assert.Equal(640 - 40 * 1.5f / (720f / 1280f), arrow.localPosition.x, 3);   // pinned inside the right edge
         Assert.Equal((1280 - 20 - 640) * 5 / 30f, arrow.localPosition.y, 2);   // the line from the centre, met at the edge less half a size
-        Assert.Equal(Mathf.Atan2(5 * Unit, 30 * Unit * 1f) * Mathf.Rad2Deg, rotate.localEulerAngles.z, 1);
+        Assert.Equal(Mathf.Atan2(5, 30) * Mathf.Rad2Deg, rotate.localEulerAngles.z, 1);
 
-        target.transform.position = new Vector3(0, 0, -20);          // behind the camera
+        target.transform.position = new Vector3(0, 0, -20);          // behind the camera, projected mid-screen
         EngineLoop.RunFrames(2);
         Assert.True(arrow.gameObject.activeSelf);
         so.RemoveAllComponents();

@@ -8,11 +8,10 @@ public class UITextTests
 {
     static readonly Color32 Red = new Color32(255, 0, 0, 255), Blue = new Color32(0, 0, 255, 255);
 
-    /// <summary>A label in a fresh scene, size 300x40, font size 20 (glyphs 10x20), upper left; one frame runs Start and the rebuild.</summary>
+    /// <summary>A label size 300x40, font size 20 (glyphs 10x20), upper left; one frame runs Start and the rebuild.</summary>
     static T Label<T>(string text, float height = 40f) where T : Text
     {
         TestEnv.Boot();
-        EngineLoop.Reset();
         var t = new GameObject("label").AddComponent<T>();
         t.rectTransform.sizeDelta = new Vector2(300f, height);
         t.fontSize = 20;

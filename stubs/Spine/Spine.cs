@@ -30,7 +30,6 @@ namespace Spine
         public Animation Animation { get; internal set; }
         public bool Loop { get; set; }
         public float TrackTime { get; set; }
-        public bool IsComplete => TrackTime >= Animation.Duration;
     }
 
     public class AnimationState

@@ -187,7 +187,6 @@ namespace UnityEngine
         /// <summary>What was drawn into it since it was last cleared or blitted to, in order.</summary>
         public readonly List<RenderCall> draws = new List<RenderCall>();
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public static RenderTexture active { get; set; }
         /// <summary>A free pooled texture of that size and depth, or a new one.</summary>
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0)
         {
@@ -197,7 +196,6 @@ namespace UnityEngine
             return rt;
         }
         public static void ReleaseTemporary(RenderTexture temp) { if (temp != null && !s_Free.Contains(temp)) s_Free.Add(temp); }
-        public void Release() => draws.Clear();
     }
 
     public static class Graphics
@@ -209,7 +207,6 @@ namespace UnityEngine
         public static void Blit(Texture source, RenderTexture dest, Material mat, int pass)
         {
             if (mat != null) mat.SetTexture("_MainTex", source);
-            RenderTexture.active = dest;
             if (dest == null) return;
             dest.draws.Clear();
             dest.draws.Add(new RenderCall { source = source, material = mat != null ? new Material(mat) : null, pass = pass });
@@ -253,19 +250,15 @@ namespace UnityEngine.Rendering
     }
 
     /// <summary>A list of drawing commands kept until Graphics.ExecuteCommandBuffer runs them in order.</summary>
-    public class CommandBuffer : IDisposable
+    public class CommandBuffer
     {
         internal readonly List<Action> m_Commands = new List<Action>();
         RenderTexture m_Target;
-        public string name { get; set; } = "";
-        public int commandCount => m_Commands.Count;
         public void SetRenderTarget(RenderTargetIdentifier rt) => m_Commands.Add(() => m_Target = rt.m_Texture);
         public void ClearRenderTarget(bool clearDepth, bool clearColor, Color backgroundColor) => m_Commands.Add(() => { if (clearColor) m_Target?.draws.Clear(); });
         public void DrawRenderer(Renderer renderer, Material material) => DrawRenderer(renderer, material, 0, -1);
         public void DrawRenderer(Renderer renderer, Material material, int submeshIndex, int shaderPass) =>
             m_Commands.Add(() => m_Target?.draws.Add(new RenderCall { renderer = renderer, material = material != null ? new Material(material) : null, pass = shaderPass }));
-        public void Clear() => m_Commands.Clear();
         public void Release() => m_Commands.Clear();
-        public void Dispose() => Release();
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         Vector3[] m_Positions = { Vector3.zero, Vector3.forward };
-        public bool useWorldSpace { get; set; } = true;
         /// <summary>Resizing keeps the positions that still fit; new ones are zero.</summary>
         public int positionCount
         {
