@@ -14,7 +14,7 @@ public static class Host
         Application.platform = platform;
     }
 
-    /// <summary>The GameInit scene: the UI camera, UIRoot (Canvas, CanvasScaler and its root nodes), and GameInit.</summary>
+    /// <summary>The GameInit scene: the cameras, UIRoot (Canvas, CanvasScaler, its root nodes and the EventSystem), and GameInit.</summary>
     public static GameObject BuildScene()
     {
         var cameraGo = new GameObject("UICamera");
@@ -37,6 +37,7 @@ public static class Host
         uiRoot.normalRoot = Node("normalRoot", rootGo.transform);
         uiRoot.popRoot = Node("popRoot", rootGo.transform);
         uiRoot.tipsRoot = Node("tipsRoot", rootGo.transform);
+        new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem)).transform.SetParent(rootGo.transform, false);
         rootGo.SetActive(true);
 
         var gameInit = new GameObject("GameInit");

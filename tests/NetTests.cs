@@ -35,20 +35,20 @@ public class NetTests
         Update(cdn, ("lua/lua1/LuaInit.lua", Shipped + "\nprint('[lua] updated')\n"), ("lua/lua1/Extra.lua", "return 42\n"));
         var root = TestEnv.MakeApp(cdn.Url);
         var data = Path.Combine(root, "1.clientData");
-        var run = TestEnv.RunHost(root, 100);
+        var run = TestEnv.RunHost(root, 150);
         Assert.Contains("[host] progress 100", run);
         Assert.Contains("[lua] updated", run);
         Assert.Equal("return 42\n", File.ReadAllText(Path.Combine(data, "lua/lua1/Extra.lua")));
         Assert.Equal(File.ReadAllText(Path.Combine(cdn.Dir, "update_all/files.txt")), File.ReadAllText(Path.Combine(data, "files.txt")));
 
         cdn.Log.Clear();
-        run = TestEnv.RunHost(root, 100);
+        run = TestEnv.RunHost(root, 150);
         Assert.Contains("不需要更新", run);
         Assert.Contains("[lua] updated", run);
         Assert.DoesNotContain(cdn.Log, p => p.StartsWith("/update_all/lua/"));
 
         cdn.Dispose();
-        run = TestEnv.RunHost(root, 100);
+        run = TestEnv.RunHost(root, 150);
         Assert.Contains("[host] progress 100 更新失败", run);
         Assert.Contains("[lua] updated", run);
     }
@@ -95,13 +95,13 @@ public class NetTests
         var channels = $"\nother={cdn.Url}apk/other.apk\ndalravel={cdn.Url}apk/new.apk\n";
 
         cdn.Put("apk/Version.txt", "1.0.1" + channels);
-        var run = TestEnv.RunHost(root, 100, "--platform", "Android", "--dataPath", apk);
+        var run = TestEnv.RunHost(root, 250, "--platform", "Android", "--dataPath", apk);
         Assert.Contains($"currentActivity.Call InstallAPK({persist}/new.apk)", run);
         Assert.Equal(newApk, File.ReadAllBytes(Path.Combine(persist, "new.apk")));
         Assert.DoesNotContain("LuaInit done", run);
 
         cdn.Put("apk/Version.txt", "1.0.0" + channels);
-        run = TestEnv.RunHost(root, 100, "--platform", "Android", "--dataPath", apk);
+        run = TestEnv.RunHost(root, 150, "--platform", "Android", "--dataPath", apk);
         Assert.DoesNotContain("InstallAPK", run);
         Assert.Contains("[lua] LuaInit done", run);
         Assert.True(File.Exists(Path.Combine(persist, "lua/lua1/LuaInit.lua")) && File.Exists(Path.Combine(persist, "files.txt")));

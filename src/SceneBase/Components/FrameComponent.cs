@@ -25,17 +25,27 @@ namespace SceneBase.Components
             {
                 _tick = OnTick;
             }
-            _timerKey = GI.soMgr.RegisterUpdate(frameRate, _tick, priority);
+            _timerKey = Register(_tick);
         }
 
         public override void Removed()
         {
             if (_timerKey != null)
             {
-                GI.soMgr.UnRegisterUpdate(_timerKey);
+                UnRegister(_timerKey);
                 _timerKey = null;
             }
             base.Removed();
+        }
+
+        protected virtual object Register(OnTimerEvent tick)
+        {
+            return GI.soMgr.RegisterUpdate(frameRate, tick, priority);
+        }
+
+        protected virtual void UnRegister(object key)
+        {
+            GI.soMgr.UnRegisterUpdate(key);
         }
 
         private void OnTick(object args, float efTime)
