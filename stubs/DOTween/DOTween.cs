@@ -12,8 +12,6 @@ namespace DG.Tweening
         internal Func<bool> m_Alive;
         internal Action<float> m_Apply;
         internal float m_Duration, m_Elapsed;
-        public bool IsComplete() => m_Elapsed >= m_Duration;
-        public void Kill() => DOTween.s_Tweens.Remove(this);
     }
     public class Tweener : Tween { }
 

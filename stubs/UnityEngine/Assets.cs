@@ -90,7 +90,6 @@ namespace UnityEngine
             return new AssetBundle { name = Path.GetFileName(path), m_Names = names.ToArray(), m_Assets = assets.ToArray() };
         }
 
-        public string[] GetAllAssetNames() => (string[])m_Names.Clone();
         public Object[] LoadAllAssets() => (Object[])m_Assets.Clone();
         public T[] LoadAllAssets<T>() where T : Object => m_Assets.OfType<T>().ToArray();
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));

@@ -33,9 +33,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => s_Held[button] && !s_Before[button];
         public static bool GetMouseButtonUp(int button) => !s_Held[button] && s_Before[button];
 
-        /// <summary>A value set for an axis wins; otherwise "Mouse X"/"Mouse Y" are the mouse's move since the previous
-        /// frame and "Mouse ScrollWheel" the wheel's, each at the engine's default sensitivity 0.1.</summary>
-        public static void SetAxis(string axisName, float value) => s_Axes[axisName] = value;
         public static float GetAxis(string axisName)
         {
             if (s_Axes.TryGetValue(axisName, out var v)) return v;

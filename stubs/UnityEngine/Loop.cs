@@ -10,19 +10,16 @@ namespace UnityEngine
 {
     public static class Time
     {
-        public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
+        // the clocks add up in double and are read as float, as the engine keeps them
+        internal static double s_Time, s_UnscaledTime, s_FixedTime;
+        public static float time => (float)s_Time;
+        public static float unscaledTime => (float)s_UnscaledTime;
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedTime { get; internal set; }
+        public static float fixedTime => (float)s_FixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
     }
 
     public class YieldInstruction { }
@@ -62,7 +59,6 @@ namespace UnityEngine
     {
         public virtual bool isDone { get; internal set; }
         public virtual float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() { progress = 1f; isDone = true; completed?.Invoke(this); }
@@ -107,13 +103,13 @@ namespace UnityEngine
             Time.frameCount++;
             Time.unscaledDeltaTime = frameTime;
             Time.deltaTime = frameTime * Time.timeScale;
-            Time.unscaledTime += frameTime;
-            Time.time += Time.deltaTime;
+            Time.s_UnscaledTime += frameTime;
+            Time.s_Time += Time.deltaTime;
             onEarlyUpdate?.Invoke();
             foreach (var b in Live()) if (!b.m_Started && b.isActiveAndEnabled) { b.m_Started = true; Invoke(b, "Start"); }
-            while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
+            while (Time.s_FixedTime + Time.fixedDeltaTime <= Time.s_Time + 1e-5)
             {
-                Time.fixedTime += Time.fixedDeltaTime;
+                Time.s_FixedTime += Time.fixedDeltaTime;
                 var dt = Time.deltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
                 foreach (var b in Live()) if (b.m_Started && b.isActiveAndEnabled) Invoke(b, "FixedUpdate");

@@ -9,7 +9,6 @@ using System.Reflection;
 namespace UnityEngine
 {
     [System.Flags] public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public partial class Texture : Object
     {
@@ -20,7 +19,6 @@ namespace UnityEngine
     public partial class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public static Texture2D whiteTexture => new Texture2D(4, 4) { name = "white" };
     }
 
     public partial class Sprite : Object
@@ -41,11 +39,6 @@ namespace UnityEngine
             if (!s_Shaders.TryGetValue(name, out var s)) s_Shaders[name] = s = new Shader { name = name };
             return s;
         }
-        public static int PropertyToID(string name)
-        {
-            if (!s_Ids.TryGetValue(name, out var id)) s_Ids[name] = id = s_Ids.Count + 1;
-            return id;
-        }
         internal static string NameOf(int id) => s_Ids.First(kv => kv.Value == id).Key;
     }
 
@@ -58,8 +51,6 @@ namespace UnityEngine
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
         public Material(Material source) { shader = source.shader; name = source.name; renderQueue = source.renderQueue; foreach (var kv in source.m_Props) m_Props[kv.Key] = kv.Value; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public bool HasProperty(string name) => m_Props.ContainsKey(name);
         public void SetColor(string name, Color value) => m_Props[name] = value;
         public void SetColor(int id, Color value) => SetColor(Shader.NameOf(id), value);
         public Color GetColor(string name) => m_Props.TryGetValue(name, out var v) && v is Color c ? c : default;
@@ -81,12 +72,9 @@ namespace UnityEngine
     {
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public Color backgroundColor { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
         /// <summary>Where the camera's image ends up; null is the screen.</summary>
@@ -121,9 +109,7 @@ namespace UnityEngine
             var v = WorldToViewportPoint(position);
             return new Vector3(rect.x * Screen.width + v.x * pixelWidth, rect.y * Screen.height + v.y * pixelHeight, v.z);
         }
-        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
         public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3((p.x - rect.x * Screen.width) / pixelWidth, (p.y - rect.y * Screen.height) / pixelHeight, p.z);
-        public Vector3 ViewportToScreenPoint(Vector3 v) => new Vector3(rect.x * Screen.width + v.x * pixelWidth, rect.y * Screen.height + v.y * pixelHeight, v.z);
         public Ray ScreenPointToRay(Vector3 p)
         {
             var v = ScreenToViewportPoint(p);

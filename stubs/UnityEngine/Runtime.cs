@@ -23,12 +23,10 @@ namespace UnityEngine
         }
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
@@ -38,16 +36,13 @@ namespace UnityEngine
     {
         public static string dataPath { get; set; } = "";
         public static string persistentDataPath { get; set; } = "";
-        public static string temporaryCachePath => Path.Combine(persistentDataPath, "cache");
         public static string streamingAssetsPath => platform == RuntimePlatform.Android ? "jar:file://" + dataPath + "!/assets" : dataPath + "/StreamingAssets";
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor => platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.LinuxEditor;
         public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static bool isPlaying { get; set; } = true;
         public static string version { get; set; } = "1.0.0";
-        public static string identifier { get; set; } = "";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isQuitting { get; private set; }
         public static void Quit()
@@ -62,19 +57,12 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get; set; } = 160f;
         public static int sleepTimeout { get; set; }
-        public static bool fullScreen { get; set; } = true;
     }
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static class SystemInfo
     {
-        public static string deviceUniqueIdentifier => Environment.MachineName;
-        public static string deviceModel => "host";
-        public static string operatingSystem => Environment.OSVersion.ToString();
-        public static int systemMemorySize => 24000;
-        public static bool supportsImageEffects => true;
     }
 
     /// <summary>Key/value store kept in memory and written to persistentDataPath/PlayerPrefs.txt on Save.</summary>
@@ -104,7 +92,6 @@ namespace UnityEngine
         static string FilePath => string.IsNullOrEmpty(Application.persistentDataPath) ? null : Path.Combine(Application.persistentDataPath, "PlayerPrefs.txt");
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
         public static void SetInt(string key, int value) => Values[key] = "i:" + value;
         public static void SetFloat(string key, float value) => Values[key] = "f:" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
         public static void SetString(string key, string value) => Values[key] = "s:" + value;

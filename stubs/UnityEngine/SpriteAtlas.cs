@@ -9,7 +9,6 @@ namespace UnityEngine.U2D
     public class SpriteAtlas : Object
     {
         readonly List<Sprite> m_Sprites = new List<Sprite>();
-        public int spriteCount => m_Sprites.Count;
         /// <summary>A copy of the named sprite, as the engine gives, or null.</summary>
         public Sprite GetSprite(string name)
         {

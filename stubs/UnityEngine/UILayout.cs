@@ -106,7 +106,6 @@ namespace UnityEngine.UI
         [System.NonSerialized] protected DrivenRectTransformTracker m_Tracker;
         readonly List<RectTransform> m_RectChildren = new List<RectTransform>();
 
-        public RectOffset padding { get => m_Padding; set => m_Padding = value; }
         protected RectTransform rectTransform => transform as RectTransform;
         protected List<RectTransform> rectChildren => m_RectChildren;
 
