@@ -1,4 +1,3 @@
-using System;
 using LuaInterface;
 using UnityBase.Event;
 using Game.Comp;

@@ -82,9 +82,9 @@ public class AdTests
         object got = null;
         EvtCallback cb = (v, p) => got = v;
         var logs = new List<string>();
-        System.Action<LogType, string> log = (t, m) => logs.Add(m);
+        Application.LogCallback log = (m, st, t) => logs.Add(m);
         GI.evtMgr.On(12, cb);
-        Debug.onLog += log;
+        Application.logMessageReceived += log;
         try
         {
             GI.platformMgr.OnRecvPlatformMsg("12|a|b");
@@ -102,7 +102,7 @@ public class AdTests
         }
         finally
         {
-            Debug.onLog -= log;
+            Application.logMessageReceived -= log;
             GI.evtMgr.Off(12, cb);
         }
     }

@@ -25,39 +25,39 @@ public class FrameworkTests
         Up();
         var log = new List<string>();
         EvtCallback a = (v, p) => log.Add("a" + v + p), c = (v, p) => log.Add("c");
-        EvtCallback b = (v, p) => { log.Add("b"); GI.evtMgr.Off(9001, c); };
-        GI.evtMgr.On(9001, a, "!", 5);
-        GI.evtMgr.On(9001, b, null, 0);
-        GI.evtMgr.On(9001, c, null, 5);
-        GI.evtMgr.Once(9001, (v, p) => log.Add("once"), null, 1);
-        GI.evtMgr.On(9001, a, "?", -10);   // already there: keeps its slot, takes the new param
-        GI.evtMgr.Event(9001, 1);
-        GI.evtMgr.Event(9001, 2);
+        EvtCallback b = (v, p) => { log.Add("b"); GI.evtMgr.Off(90001, c); };
+        GI.evtMgr.On(90001, a, "!", 5);
+        GI.evtMgr.On(90001, b, null, 0);
+        GI.evtMgr.On(90001, c, null, 5);
+        GI.evtMgr.Once(90001, (v, p) => log.Add("once"), null, 1);
+        GI.evtMgr.On(90001, a, "?", -10);   // already there: keeps its slot, takes the new param
+        GI.evtMgr.Event(90001, 1);
+        GI.evtMgr.Event(90001, 2);
         Assert.Equal(new[] { "b", "once", "a1?", "b", "a2?" }, log);
 
         // A listener put back in the pool is handed out again live: the next dispatch's cleanup must keep it.
-        GI.evtMgr.Off(9001, a);
-        GI.evtMgr.Off(9001, b);
+        GI.evtMgr.Off(90001, a);
+        GI.evtMgr.Off(90001, b);
         log.Clear();
-        EvtData reused = GI.evtMgr.On(9002, c);
+        EvtData reused = GI.evtMgr.On(90002, c);
         Assert.False(reused.isClear);
-        GI.evtMgr.Once(9002, (v, p) => log.Add("once"));
-        GI.evtMgr.Event(9002);
-        GI.evtMgr.Event(9002);
+        GI.evtMgr.Once(90002, (v, p) => log.Add("once"));
+        GI.evtMgr.Event(90002);
+        GI.evtMgr.Event(90002);
         Assert.Equal(new[] { "c", "once", "c" }, log);
-        GI.evtMgr.Off(9002, c);
+        GI.evtMgr.Off(90002, c);
     }
 
     [Fact]
     public void FetchReturnsTheProvidersValue()
     {
         Up();
-        GI.evtMgr.OnFetch(9003, (v, p) => (int)v + (int)p, 1);
-        Assert.Equal(42, GI.evtMgr.Fetch(9003, 41));
-        GI.evtMgr.OnFetch(9003, (v, p) => "again", null);   // a repeat replaces the provider
-        Assert.Equal("again", GI.evtMgr.Fetch(9003));
-        GI.evtMgr.OffFetch(9003);
-        Assert.Null(GI.evtMgr.Fetch(9003, 1));
+        GI.evtMgr.OnFetch(90003, (v, p) => (int)v + (int)p, 1);
+        Assert.Equal(42, GI.evtMgr.Fetch(90003, 41));
+        GI.evtMgr.OnFetch(90003, (v, p) => "again", null);   // a repeat replaces the provider
+        Assert.Equal("again", GI.evtMgr.Fetch(90003));
+        GI.evtMgr.OffFetch(90003);
+        Assert.Null(GI.evtMgr.Fetch(90003, 1));
     }
 
     [Fact]
@@ -194,12 +194,12 @@ public class FrameworkTests
         string[] keys = { "android_cdn_root", "part_url", "abtest", "gm" };
         var old = Array.ConvertAll(keys, GameConst.GetGameVals);
         var errors = new List<string>();
-        Action<LogType, string> onLog = (t, m) => { if (t == LogType.Error) errors.Add(m); };
-        Debug.onLog += onLog;
+        Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error) errors.Add(m); };
+        Application.logMessageReceived += onLog;
         try
         {
-            GameConst.SetGameVals("android_cdn_root=http://127.0.0.1:8000/\r\npart_url=part/\nfw_x=b=c\nnot a pair\n\nabtest=true\ngm=True\nfw_y=1\nfw_y=2");
-            Assert.Equal("http://127.0.0.1:8000/part/", GameConst.partresourcesUrl);
+            GameConst.SetGameVals("android_cdn_root=http://localhost:8000/\r\npart_url=part/\nfw_x=b=c\nnot a pair\n\nabtest=true\ngm=True\nfw_y=1\nfw_y=2");
+            Assert.Equal("http://localhost:8000/part/", GameConst.partresourcesUrl);
             Assert.Equal(("b", "2", null), (GameConst.GetGameVals("fw_x"), GameConst.GetGameVals("fw_y"), GameConst.GetGameVals("fw_none")));
             Assert.True(GameConst.OpenABTest);
             Assert.False(GameConst.OpenGM);
@@ -207,7 +207,7 @@ public class FrameworkTests
         }
         finally
         {
-            Debug.onLog -= onLog;
+            Application.logMessageReceived -= onLog;
             var sb = new StringBuilder();
             for (int i = 0; i < keys.Length; i++) sb.Append(keys[i]).Append('=').Append(old[i]).Append('\n');
             GameConst.SetGameVals(sb.ToString());
@@ -222,7 +222,7 @@ public class FrameworkTests
         string id = "fw/icon";
         ctrl.SetResCfg(ref id, "ui/fw/icon.b.png", true);
         Assert.Equal(("ui/fw/icon.b.png", "png"), (ctrl.GetResCfg(id).url, ctrl.GetResCfg(id).ext));
-        Assert.Equal("png", ctrl.GetResCfg("http://127.0.0.1/a.jpg").ext);
+        Assert.Equal("png", ctrl.GetResCfg("http://localhost/a.jpg").ext);
         Assert.Equal(("fw/plain", null), (ctrl.GetResCfg("fw/plain").url, ctrl.GetResCfg("fw/plain").ext));
         string id2 = "fw/other.txt";
         ctrl.SetResCfg(ref id2, null, true);

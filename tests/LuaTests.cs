@@ -78,15 +78,13 @@ public class LuaTests
             local w = Game.Comp.WalkComponent.New()
             local _, e1 = pcall(Game.Comp.WalkComponent.New, 1)
             local _, e2 = pcall(w.AddMovePt, w, 'abc', 1)
-            local _, e3 = pcall(adMgr.LoadVideo, adMgr)
-            local _, e4 = pcall(w.MoveDirectlyTo, w, { x = 1, y = 0, z = 0 }, 2)
-            local _, e5 = pcall(function() w.isRun = 1 end)
-            return e1, e2, e3, e4, e5");
+            local _, e3 = pcall(w.MoveDirectlyTo, w, { x = 1, y = 0, z = 0 }, 2)
+            local _, e4 = pcall(function() w.isRun = 1 end)
+            return e1, e2, e3, e4");
         Assert.Contains("Game.Comp.WalkComponent.New", (string)r[0]);
         Assert.Contains("Game.Comp.WalkComponent.AddMovePt: bad argument #2 (number expected, got string)", (string)r[1]);
-        Assert.Contains("Game.Platform.AdMgr.LoadVideo", (string)r[2]);
-        Assert.Contains("Game.Comp.WalkComponent.MoveDirectlyTo: Object reference", (string)r[3]);
-        Assert.Contains("Game.Comp.WalkComponent.isRun: bad argument #2 (boolean expected", (string)r[4]);
+        Assert.Contains("Game.Comp.WalkComponent.MoveDirectlyTo: Object reference", (string)r[2]);
+        Assert.Contains("Game.Comp.WalkComponent.isRun: bad argument #2 (boolean expected", (string)r[3]);
 
         var e = Assert.Throws<LuaException>(() => Run(mgr, "evtMgr:Event()"));
         Assert.Contains("UnityBase.Event.EvtMgr.Event", e.Message);

@@ -3,12 +3,10 @@ using Game.Comp;
 using SceneBase.SceneObjects;
 using UnityEngine;
 using Xunit;
+using static SceneTests;
 
 public class MoveTests
 {
-    static void Near(Vector3 want, Vector3 got, float eps = 1e-3f) =>
-        Assert.True((want - got).magnitude < eps, $"want {want} got {got}");
-
     static SceneObject NewSo(int id, Vector3 pos)
     {
         var so = GI.soMgr.GetFreeObj<SceneObject>();

@@ -5,6 +5,7 @@ using SceneBase.SceneObjects;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
+using static SceneTests;
 
 public class NavTests
 {
@@ -48,7 +49,6 @@ public class NavTests
     }
 
     static Vector3 Flat(Vector3 v) => new Vector3(v.x, 0, v.z);
-    static void Near(Vector3 want, Vector3 got, float eps = 1e-3f) => Assert.True((want - got).magnitude < eps, $"{want} != {got}");
     static void Free(params SceneObject[] sos) { foreach (var so in sos) GI.soMgr.RecycleObj(so); }
 
     [Fact]

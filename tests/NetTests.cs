@@ -92,7 +92,7 @@ public class NetTests
         var newApk = new byte[100000];
         new Random(2).NextBytes(newApk);
         cdn.Put("apk/new.apk", newApk);
-        var channels = $"\nother={cdn.Url}apk/other.apk\ndalravel={cdn.Url}apk/new.apk\n";
+        var channels = $"\nother={cdn.Url}apk/other.apk\nmain={cdn.Url}apk/new.apk\n";
 
         cdn.Put("apk/Version.txt", "1.0.1" + channels);
         var run = TestEnv.RunHost(root, 250, "--platform", "Android", "--dataPath", apk);

@@ -206,11 +206,11 @@ public class RenderTests : System.IDisposable
         Assert.Equal(new[] { 3006, 3008, 3006, 3008 }, log.Select(e => e.id));
 
         var errors = new List<string>();
-        System.Action<LogType, string> onLog = (t, m) => { if (t == LogType.Error) errors.Add(m); };
-        Debug.onLog += onLog;
+        Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error) errors.Add(m); };
+        Application.logMessageReceived += onLog;
         drag.SetTargetLocation("nowhere");
         drag.SetTargetLocation("region_1", false);
-        Debug.onLog -= onLog;
+        Application.logMessageReceived -= onLog;
         Assert.Contains(errors, m => m.Contains("nowhere"));
         Assert.Equal(30f, earth.transform.eulerAngles.y, 2);
     }

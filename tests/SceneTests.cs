@@ -7,7 +7,7 @@ using Xunit;
 
 public class SceneTests
 {
-    static void Near(Vector3 want, Vector3 got, float eps = 1e-3f) =>
+    internal static void Near(Vector3 want, Vector3 got, float eps = 1e-3f) =>
         Assert.True((want - got).magnitude < eps, $"want {want} got {got}");
 
     [Fact]
@@ -57,8 +57,8 @@ public class SceneTests
     {
         TestEnv.Boot();
         var errors = new List<string>();
-        System.Action<LogType, string> onLog = (t, m) => { if (t == LogType.Error) errors.Add(m); };
-        Debug.onLog += onLog;
+        Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Error) errors.Add(m); };
+        Application.logMessageReceived += onLog;
         var sos = new List<SceneObject>();
         try
         {
@@ -100,7 +100,7 @@ public class SceneTests
         }
         finally
         {
-            Debug.onLog -= onLog;
+            Application.logMessageReceived -= onLog;
             foreach (var so in sos) GI.soMgr.RemoveObjFromList(so);
         }
     }

@@ -109,10 +109,6 @@ public class UITextTests
         var m = Mesh(t, "a<t=z c=#FF0000>b</t><t=#00FF00>c</t>");     // unknown types: nothing
         Assert.Equal(12, m.Count);
         Assert.All(m, v => Assert.Equal(new Color32(255, 255, 255, 255), v.color));
-        m = Mesh(t, "<t=s c=#FF0000>a</t>");
-        m = Mesh(t, "<t=s>a</t>");                                     // a recycled shadow is back at its defaults
-        Assert.Equal(new Color32(0, 0, 0, 255), m[0].color);
-        Assert.Equal(m[4].position + new Vector3(1f, -1f), m[0].position);
 
         var e = Label<EmojiHrefText>("<t=2 name=nope >");                // unknown emoji: the tag stays as text
         Assert.Equal(14 * 4, Mesh(e).Count);

@@ -5,8 +5,5 @@ namespace UnityBase
     /// </summary>
     public class InputMgr
     {
-        public virtual void Init()
-        {
-        }
     }
 }

@@ -52,9 +52,7 @@ namespace UnityBase
             timerMgr.Init();
             timerMgr.StartUpdate();
             evtMgr.Init();
-            httpMgr.Init();
             resMgr.Init();
-            inputMgr.Init();
         }
 
         public static void LogError(string msg)

@@ -76,13 +76,14 @@ namespace AnyThinkAds.Api
             });
         }
 
-        /// <summary>Takes the loaded ad of the placement (it is used up by the show); false if none is loaded.</summary>
-        protected bool Take(string placementId)
+        /// <summary>Shows the loaded ad of the placement (used up by the show), or fails when none is loaded; from a worker thread.</summary>
+        protected void Show(string placementId, Action<ATCallbackInfo> shown, Action failed)
         {
-            lock (this) return placementId != null && ready.Remove(placementId);
+            bool loaded;
+            lock (this) loaded = placementId != null && ready.Remove(placementId);
+            var info = new ATCallbackInfo(placementId);
+            ThreadPool.QueueUserWorkItem(_ => { if (loaded) shown(info); else failed(); });
         }
-
-        protected static void Post(Action callbacks) => ThreadPool.QueueUserWorkItem(_ => callbacks());
 
         public string checkAdStatus(string placementId)
         {
@@ -110,19 +111,13 @@ namespace AnyThinkAds.Api
         {
             var l = listener;
             if (l == null) return;
-            if (!Take(placementId))
-            {
-                Post(() => l.onRewardedVideoAdPlayFail(placementId, "4002", "no ad loaded for the placement"));
-                return;
-            }
-            var info = new ATCallbackInfo(placementId);
-            Post(() =>
+            Show(placementId, info =>
             {
                 l.onRewardedVideoAdPlayStart(placementId, info);
                 l.onRewardedVideoAdPlayEnd(placementId, info);
                 l.onReward(placementId, info);
                 l.onRewardedVideoAdPlayClosed(placementId, true, info);
-            });
+            }, () => l.onRewardedVideoAdPlayFail(placementId, "4002", "no ad loaded for the placement"));
         }
     }
 
@@ -141,17 +136,11 @@ namespace AnyThinkAds.Api
         {
             var l = listener;
             if (l == null) return;
-            if (!Take(placementId))
-            {
-                Post(() => l.onInterstitialAdFailedToShow(placementId));
-                return;
-            }
-            var info = new ATCallbackInfo(placementId);
-            Post(() =>
+            Show(placementId, info =>
             {
                 l.onInterstitialAdShow(placementId, info);
                 l.onInterstitialAdClose(placementId, info);
-            });
+            }, () => l.onInterstitialAdFailedToShow(placementId));
         }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime (Spine, Spine.Unity): skeleton data holding named animations with durations given by the
-// host, an AnimationState that keeps the animation set on each track and advances its time, and SkeletonGraphic.
+// host, an AnimationState that keeps the animation set on each track, and SkeletonGraphic.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -26,10 +26,8 @@ namespace Spine
 
     public class TrackEntry
     {
-        public int TrackIndex { get; internal set; }
         public Animation Animation { get; internal set; }
         public bool Loop { get; set; }
-        public float TrackTime { get; set; }
     }
 
     public class AnimationState
@@ -42,10 +40,9 @@ namespace Spine
         {
             var animation = Data.SkeletonData.FindAnimation(animationName);
             if (animation == null) throw new System.ArgumentException("Animation not found: " + animationName, nameof(animationName));
-            return m_Tracks[trackIndex] = new TrackEntry { TrackIndex = trackIndex, Animation = animation, Loop = loop };
+            return m_Tracks[trackIndex] = new TrackEntry { Animation = animation, Loop = loop };
         }
         public TrackEntry GetCurrent(int trackIndex) => m_Tracks.TryGetValue(trackIndex, out var e) ? e : null;
-        public void Update(float delta) { foreach (var e in m_Tracks.Values) e.TrackTime += delta; }
     }
 }
 
@@ -57,13 +54,12 @@ namespace Spine.Unity
         public SkeletonData GetSkeletonData(bool quiet) => skeletonData;
     }
 
-    /// <summary>A UI skeleton: its AnimationState is built from skeletonDataAsset on first use and advances each frame.</summary>
+    /// <summary>A UI skeleton: its AnimationState is built from skeletonDataAsset on first use.</summary>
     public class SkeletonGraphic : UnityEngine.UI.MaskableGraphic
     {
         Spine.AnimationState m_State;
         public SkeletonDataAsset skeletonDataAsset;
         public Spine.AnimationState AnimationState =>
             m_State ?? (m_State = skeletonDataAsset == null ? null : new Spine.AnimationState(new AnimationStateData(skeletonDataAsset.GetSkeletonData(false))));
-        void Update() { m_State?.Update(Time.deltaTime); }
     }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject : System.IDisposable
+    public class AndroidJavaObject
     {
         readonly string m_ClassName;
         public AndroidJavaObject(string className, params object[] args)
@@ -17,15 +17,12 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) => LogCall("Call", methodName, args);
         public T Call<T>(string methodName, params object[] args) { LogCall("Call", methodName, args); return default; }
-        public void CallStatic(string methodName, params object[] args) => LogCall("CallStatic", methodName, args);
         public T CallStatic<T>(string methodName, params object[] args) { LogCall("CallStatic", methodName, args); return default; }
         public T GetStatic<T>(string fieldName)
         {
             LogCall("GetStatic", fieldName, null);
             return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(m_ClassName + "." + fieldName) : default;
         }
-        public T Get<T>(string fieldName) { LogCall("Get", fieldName, null); return default; }
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

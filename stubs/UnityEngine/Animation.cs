@@ -33,7 +33,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length => clip.length;
-        public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
         /// <summary>Like the engine's tracked reference: false once the state is gone from its Animation.</summary>
         public static implicit operator bool(AnimationState s) => !ReferenceEquals(s, null) && s.m_Owner != null;
 

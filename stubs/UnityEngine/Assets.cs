@@ -12,12 +12,8 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] m_Bytes;
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
         public string text => Encoding.UTF8.GetString(m_Bytes);
-        public byte[] bytes => m_Bytes;
-        public override string ToString() => text;
     }
 
     /// <summary>Reads Application.dataPath/Resources. A path names a file without its extension; each asset is read once.</summary>
@@ -25,7 +21,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
 
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type type)
         {
@@ -67,13 +62,11 @@ namespace UnityEngine
     /// <summary>A bundle file: a zip whose entries are asset files, read as Resources reads them.</summary>
     public class AssetBundle : Object
     {
-        string[] m_Names;
         Object[] m_Assets;
 
         public static AssetBundle LoadFromFile(string path)
         {
             if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-            var names = new List<string>();
             var assets = new List<Object>();
             using (var zip = ZipFile.OpenRead(path))
                 foreach (var entry in zip.Entries)
@@ -85,24 +78,11 @@ namespace UnityEngine
                         s.CopyTo(ms);
                         assets.Add(AssetFiles.Read(Path.GetFileNameWithoutExtension(entry.Name), Path.GetExtension(entry.Name), ms.ToArray()));
                     }
-                    names.Add(entry.FullName.ToLowerInvariant());
                 }
-            return new AssetBundle { name = Path.GetFileName(path), m_Names = names.ToArray(), m_Assets = assets.ToArray() };
+            return new AssetBundle { name = Path.GetFileName(path), m_Assets = assets.ToArray() };
         }
 
         public Object[] LoadAllAssets() => (Object[])m_Assets.Clone();
-        public T[] LoadAllAssets<T>() where T : Object => m_Assets.OfType<T>().ToArray();
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
-        public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
-        /// <summary>By the entry's path or by the asset's name, case-insensitive.</summary>
-        public Object LoadAsset(string name, Type type)
-        {
-            string key = name.ToLowerInvariant();
-            for (int i = 0; i < m_Assets.Length; i++)
-                if ((m_Names[i] == key || m_Assets[i].name.ToLowerInvariant() == key) && type.IsInstanceOfType(m_Assets[i]))
-                    return m_Assets[i];
-            return null;
-        }
 
         /// <summary>With true the assets read from the bundle are destroyed too.</summary>
         public void Unload(bool unloadAllLoadedObjects)

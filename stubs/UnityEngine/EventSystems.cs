@@ -17,12 +17,9 @@ namespace UnityEngine.EventSystems
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; }
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
         public Camera pressEventCamera { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public class EventSystem : UIBehaviour
@@ -54,8 +51,7 @@ namespace UnityEngine.EventSystems
                     m_Pressed[i] = ClickHandlerOf(hit);
                     m_Press[i] = new PointerEventData(this)
                     {
-                        pointerId = -1 - i, button = (PointerEventData.InputButton)i, position = Input.mousePosition,
-                        pressPosition = Input.mousePosition, pressEventCamera = cam, pointerPress = m_Pressed[i],
+                        button = (PointerEventData.InputButton)i, position = Input.mousePosition, pressEventCamera = cam,
                     };
                 }
                 if (!Input.GetMouseButtonUp(i) || m_Press[i] == null) continue;

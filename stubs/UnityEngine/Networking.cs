@@ -10,22 +10,20 @@ using UnityEngine.Networking;
 
 namespace UnityEngine.Networking
 {
-    public class DownloadHandler : IDisposable
+    public class DownloadHandler
     {
         public byte[] data { get; internal set; }
         public string text => data == null ? null : System.Text.Encoding.UTF8.GetString(data);
-        public bool isDone { get; internal set; }
-        public void Dispose() { }
     }
     public sealed class DownloadHandlerBuffer : DownloadHandler { }
-    public class UploadHandler : IDisposable { public void Dispose() { } }
+    public class UploadHandler { }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         public UnityWebRequest webRequest { get; internal set; }
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public const string kHttpVerbGET = "GET";
         static readonly HttpClient s_Client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
@@ -34,7 +32,6 @@ namespace UnityEngine.Networking
         public string method { get; set; }
         public int timeout { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public UploadHandler uploadHandler { get; set; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isNetworkError { get; private set; }
@@ -43,7 +40,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
-            this.url = url; this.method = method; this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler;
+            this.url = url; this.method = method; this.downloadHandler = downloadHandler;
         }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
@@ -71,9 +68,7 @@ namespace UnityEngine.Networking
             {
                 isNetworkError = true; error = e is HttpRequestException ? "Cannot connect to destination host" : e.Message;
             }
-            finally { if (downloadHandler != null) downloadHandler.isDone = true; }
         }
-        public void Dispose() { }
     }
 
     /// <summary>Runs a request on a worker thread and completes its operation on the player loop's next frame after it ends.</summary>
@@ -116,18 +111,14 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         readonly UnityWebRequest m_Request;
         readonly UnityWebRequestAsyncOperation m_Op;
         public WWW(string url) { m_Request = UnityWebRequest.Get(url); m_Op = m_Request.SendWebRequest(); }
-        public string url => m_Request.url;
         public bool isDone => m_Op.isDone;
-        public float progress => m_Op.isDone ? 1f : 0f;
-        public string error => m_Request.error;
         public string text => m_Request.downloadHandler.text ?? "";
         public byte[] bytes => m_Request.downloadHandler.data ?? new byte[0];
         public override bool keepWaiting => !isDone;
-        public void Dispose() { }
     }
 }

@@ -31,7 +31,6 @@ namespace UnityEngine
     public partial class Shader : Object
     {
         static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-        static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
         public bool isSupported => true;
         /// <summary>Every shader the code asks for by name is a blank placeholder of that name.</summary>
         public static Shader Find(string name)
@@ -39,7 +38,6 @@ namespace UnityEngine
             if (!s_Shaders.TryGetValue(name, out var s)) s_Shaders[name] = s = new Shader { name = name };
             return s;
         }
-        internal static string NameOf(int id) => s_Ids.First(kv => kv.Value == id).Key;
     }
 
     /// <summary>A material: its shader and a property store (colours, floats, vectors, textures).</summary>
@@ -47,23 +45,18 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> m_Props = new Dictionary<string, object>();
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = -1;
         public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-        public Material(Material source) { shader = source.shader; name = source.name; renderQueue = source.renderQueue; foreach (var kv in source.m_Props) m_Props[kv.Key] = kv.Value; }
+        public Material(Material source) { shader = source.shader; name = source.name; foreach (var kv in source.m_Props) m_Props[kv.Key] = kv.Value; }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public void SetColor(string name, Color value) => m_Props[name] = value;
-        public void SetColor(int id, Color value) => SetColor(Shader.NameOf(id), value);
         public Color GetColor(string name) => m_Props.TryGetValue(name, out var v) && v is Color c ? c : default;
         public void SetFloat(string name, float value) => m_Props[name] = value;
-        public void SetFloat(int id, float value) => SetFloat(Shader.NameOf(id), value);
         public float GetFloat(string name) => m_Props.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void SetInt(string name, int value) => m_Props[name] = (float)value;
         public int GetInt(string name) => (int)GetFloat(name);
         public void SetVector(string name, Vector4 value) => m_Props[name] = value;
-        public void SetVector(int id, Vector4 value) => SetVector(Shader.NameOf(id), value);
         public Vector4 GetVector(string name) => m_Props.TryGetValue(name, out var v) && v is Vector4 f ? f : default;
         public void SetTexture(string name, Texture value) => m_Props[name] = value;
-        public void SetTexture(int id, Texture value) => SetTexture(Shader.NameOf(id), value);
         public Texture GetTexture(string name) => m_Props.TryGetValue(name, out var v) ? v as Texture : null;
     }
 
@@ -75,7 +68,6 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float depth { get; set; }
-        public Color backgroundColor { get; set; }
         public DepthTextureMode depthTextureMode { get; set; }
         /// <summary>Where the camera's image ends up; null is the screen.</summary>
         public RenderTexture targetTexture { get; set; }

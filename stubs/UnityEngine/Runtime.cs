@@ -1,5 +1,5 @@
 // Stand-in for the engine's runtime services: Debug (to the console), Application and Screen (set by the host),
-// PlayerPrefs (in memory, saved to a file in persistentDataPath), SystemInfo, and the attributes the scripts carry.
+// PlayerPrefs (in memory, saved to a file in persistentDataPath), and the attributes the scripts carry.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,12 +13,10 @@ namespace UnityEngine
 
     public static class Debug
     {
-        /// <summary>Every message also goes here (tests read what was logged).</summary>
-        public static event Action<LogType, string> onLog;
         static void Write(LogType type, object message)
         {
             var text = message?.ToString() ?? "Null";
-            onLog?.Invoke(type, text);
+            Application.Log(text, type);
             if (type == LogType.Log) Console.WriteLine(text); else Console.WriteLine(type + ": " + text);
         }
         public static void Log(object message) => Write(LogType.Log, message);
@@ -34,6 +32,10 @@ namespace UnityEngine
 
     public static class Application
     {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        /// <summary>Every message Debug logs.</summary>
+        public static event LogCallback logMessageReceived;
+        internal static void Log(string text, LogType type) => logMessageReceived?.Invoke(text, "", type);
         public static string dataPath { get; set; } = "";
         public static string persistentDataPath { get; set; } = "";
         public static string streamingAssetsPath => platform == RuntimePlatform.Android ? "jar:file://" + dataPath + "!/assets" : dataPath + "/StreamingAssets";
@@ -44,13 +46,10 @@ namespace UnityEngine
         public static string version { get; set; } = "1.0.0";
         public static int targetFrameRate { get; set; } = -1;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static bool isQuitting { get; private set; }
         public static void Quit()
         {
-            isQuitting = true;
             foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>()) EngineLoop.Invoke(mb, "OnApplicationQuit");
         }
-        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 
     public static class Screen
@@ -60,10 +59,6 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; }
     }
     public static class SleepTimeout { public const int NeverSleep = -1; }
-
-    public static class SystemInfo
-    {
-    }
 
     /// <summary>Key/value store kept in memory and written to persistentDataPath/PlayerPrefs.txt on Save.</summary>
     public static class PlayerPrefs
@@ -113,7 +108,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Field)] public class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute

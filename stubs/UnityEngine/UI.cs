@@ -32,8 +32,6 @@ namespace UnityEngine.EventSystems
         protected virtual void Start() { }
         protected virtual void OnDisable() { }
         protected virtual void OnDestroy() { }
-        protected virtual void OnRectTransformDimensionsChange() { }
-        protected virtual void OnValidate() { }
         public virtual bool IsActive() => isActiveAndEnabled;
     }
 }
@@ -69,9 +67,7 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
         public Sprite sprite { get; set; }
-        public Type type { get; set; }
         float m_FillAmount = 1f;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
     }

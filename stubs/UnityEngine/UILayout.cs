@@ -1,22 +1,10 @@
-// Stand-in for the engine's UI layout and interaction parts (RectOffset, DrivenRectTransformTracker, CanvasGroup,
+// Stand-in for the engine's UI layout and interaction parts (DrivenRectTransformTracker, CanvasGroup,
 // LayoutGroup, GraphicRaycaster, Selectable) and the root canvas's size and place, set by Canvas and CanvasScaler.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public class RectOffset
-    {
-        public int left { get; set; }
-        public int right { get; set; }
-        public int top { get; set; }
-        public int bottom { get; set; }
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-    }
-
     /// <summary>Marks RectTransform fields as driven in the editor's inspector; at run time it has no effect.</summary>
     public struct DrivenRectTransformTracker
     {
@@ -102,20 +90,9 @@ namespace UnityEngine.UI
         static readonly List<LayoutGroup> s_Enabled = new List<LayoutGroup>();
         static LayoutGroup() { EngineLoop.onRender += UpdateLayouts; }
 
-        [SerializeField] protected RectOffset m_Padding = new RectOffset();
         [System.NonSerialized] protected DrivenRectTransformTracker m_Tracker;
-        readonly List<RectTransform> m_RectChildren = new List<RectTransform>();
 
-        protected RectTransform rectTransform => transform as RectTransform;
-        protected List<RectTransform> rectChildren => m_RectChildren;
-
-        /// <summary>Collects the active RectTransform children.</summary>
-        public virtual void CalculateLayoutInputHorizontal()
-        {
-            m_RectChildren.Clear();
-            for (int i = 0; i < transform.childCount; i++)
-                if (transform.GetChild(i) is RectTransform rt && rt.gameObject.activeInHierarchy) m_RectChildren.Add(rt);
-        }
+        public abstract void CalculateLayoutInputHorizontal();
         public abstract void CalculateLayoutInputVertical();
         public abstract void SetLayoutHorizontal();
         public abstract void SetLayoutVertical();

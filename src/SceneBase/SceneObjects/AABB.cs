@@ -10,12 +10,9 @@ namespace SceneBase.SceneObjects
         public float yMin;
         public float yMax;
 
-        public AABB(float xMin, float xMax, float yMin, float yMax)
+        public AABB(float xMin, float xMax, float yMin, float yMax) : this()
         {
-            this.xMin = xMin;
-            this.xMax = xMax;
-            this.yMin = yMin;
-            this.yMax = yMax;
+            Set(xMin, xMax, yMin, yMax);
         }
 
         public void Set(float xMin, float xMax, float yMin, float yMax)

@@ -6,8 +6,5 @@ namespace UnityBase.Net
     /// </summary>
     public class HttpMgr
     {
-        public virtual void Init()
-        {
-        }
     }
 }

@@ -13,8 +13,8 @@ namespace Game.Scene.VertexAni
         public string animName { get; private set; } = "";
         public AnimationObject animObject { get; set; }
         public float time { get; private set; }
-        public float speed { get; private set; } = 1f;
-        public WrapMode wrapMode { get; private set; }
+        private float speed = 1f;
+        private WrapMode wrapMode;
         public bool isPlaying { get; private set; }
 
         /// <summary>
