@@ -81,6 +81,7 @@ public static class Host
             var ahead = (int)(i * EngineLoop.frameTime * 1000 - clock.ElapsedMilliseconds);
             if (ahead > 0) System.Threading.Thread.Sleep(ahead);
         }
+        Application.Quit();
         var lblPrg = GameObject.Find("lblPrg"); // the progress panel's last state, for whoever reads the output
         if (lblPrg != null) Console.WriteLine($"[host] progress {lblPrg.GetComponent<Text>().text} {GameObject.Find("lblMsg").GetComponent<Text>().text}");
         return 0;

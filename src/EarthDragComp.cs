@@ -98,7 +98,7 @@ public class EarthDragComp : MonoBehaviour
             if (Physics.Raycast(ray, out hit))
             {
                 // Presses over UI elements neither start a drag nor pick a target.
-                if (!EventSystem.current.IsPointerOverGameObject(Input.GetTouch(0).fingerId))
+                if (!EventSystem.current.IsPointerOverGameObject(Input.touchCount > 0 ? Input.GetTouch(0).fingerId : -1))
                 {
                     axisX = 0;
                     axisY = 0;

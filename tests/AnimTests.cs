@@ -58,6 +58,9 @@ public class AnimTests
         EngineLoop.RunFrames(5);
         Assert.Equal(0.4f, anim["atk"].time, 3);
         Assert.Equal(-1f, so.animComp.GetPlayAnimationSpeed());
+        so.animComp.SetPlayAnimationSpeed(2f);   // faster, still in reverse
+        EngineLoop.RunFrames(5);
+        Assert.Equal(0.2f, anim["atk"].time, 3);
 
         so.PauseAnimation();
         Assert.False(so.IsAnimationPlay());

@@ -134,6 +134,7 @@ public class FrameworkTests
         Assert.Equal(data.Length, BitConverter.ToInt64(packed, 5));
         Assert.True(packed.Length < data.Length / 10);
         Assert.Equal(data, new Compresser().Decompress(packed));
+        Assert.Empty(new Compresser().Decompress(new Compresser().CompressBytes(new byte[0])));
     }
 
     [Fact]

@@ -121,7 +121,18 @@ public class NavTests
         EngineLoop.RunFrames(20);
         Assert.Equal(1, arrived);
         Near(new Vector3(1, 0, 5), role.position);
+
+        int stale = 0;   // given back while a callback waits: the next role with the same instance walks to its own slot
+        follow.OnLeaderEndMove(() => stale++);
         Free(role);
+        var role2 = Role(new Vector3(-5, 0, 0));
+        Assert.Same(follow, role2.AddComponent<RoleFollowComp>("RoleFollowComp"));
+        follow.speed = 2;
+        follow.SetFollowTarget(leader, new Vector2(0, 1), false);
+        EngineLoop.RunFrames(200);
+        Assert.Equal(0, stale);
+        Near(new Vector3(1, 0, 5), role2.position);
+        Free(role2);
     }
 
     [Fact]
@@ -168,9 +179,23 @@ public class NavTests
         comp.OnEndMove();
         EngineLoop.RunFrames(100);
         for (int i = 0; i < 4; i++) Near(Flat(centre.position) + slots[i], Flat(roles[i].position));
-        comp.ClearAll();
+
+        comp.OnMove(1, 0);   // given back while moving: the next squad with the same instance stands until it is moved
+        EngineLoop.RunFrames(20);
         Free(roles);
         Free(centre);
+        var centre2 = So(Vector3.zero);
+        var roles2 = Enumerable.Range(0, 4).Select(_ => (SceneObject)Role(Vector3.zero)).ToArray();
+        Assert.Same(comp, centre2.AddComponent<MultiRolesMoveComp>("MultiRolesMoveComp"));
+        comp.speed = 4;
+        comp.Init(2, 3, 4);
+        comp.SetRoles(roles2);
+        comp.InitPos(new Vector3(-10, 0, 5));
+        EngineLoop.RunFrames(30);
+        Near(new Vector3(-10, 0, 5), Flat(centre2.position));
+        comp.ClearAll();
+        Free(roles2);
+        Free(centre2);
     }
 
     [Fact]

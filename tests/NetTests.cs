@@ -100,6 +100,11 @@ public class NetTests
         Assert.Equal(newApk, File.ReadAllBytes(Path.Combine(persist, "new.apk")));
         Assert.DoesNotContain("LuaInit done", run);
 
+        cdn.Log.Clear();   // the next start installs the APK it downloaded, kept by the PlayerPrefs saved at quit
+        run = TestEnv.RunHost(root, 150, "--platform", "Android", "--dataPath", apk);
+        Assert.Contains($"currentActivity.Call InstallAPK({persist}/new.apk)", run);
+        Assert.DoesNotContain(cdn.Log, p => p.StartsWith("/apk/new.apk"));
+
         cdn.Put("apk/Version.txt", "1.0.0" + channels);
         run = TestEnv.RunHost(root, 150, "--platform", "Android", "--dataPath", apk);
         Assert.DoesNotContain("InstallAPK", run);

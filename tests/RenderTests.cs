@@ -190,8 +190,8 @@ public class RenderTests : System.IDisposable
         var touch = new Touch { fingerId = 0 };
 
         var centre = cam.WorldToScreenPoint(earth.transform.position);
-        Press(centre, true, touch);
-        Press(centre + new Vector3(5, 0, 0), true, touch);
+        Press(centre, true);   // a mouse: no touch
+        Press(centre + new Vector3(5, 0, 0), true);
         Press(centre + new Vector3(5, 0, 0), false);
         // 5 px right: Mouse X 0.5, negated, times Speed 3 -> -1.5 degrees about world up; one 3006, one 3008.
         Assert.Equal(358.5f, earth.transform.eulerAngles.y, 2);

@@ -90,6 +90,12 @@ public class UITests
         int Refs(string id) => GI.resMgr.GetResData(id).referCount;
         Assert.Equal(1, Refs("ui/panels/uitestpanel"));
         Assert.Equal(1, Refs("ui/uitestcommon"));
+        var template = (RectTransform)GI.resMgr.Load<UnityBase.Res.AbData>("ui/panels/uitestpanel").GetSubObj<GameObject>(null).transform;
+        template.anchorMin = Vector2.zero; template.anchorMax = Vector2.one; template.sizeDelta = new Vector2(-40, -60);
+        var stretched = UIResouse.LoadUIPrefab("UI/Panels/UITestPanel", 3, null);
+        Assert.Equal(new Rect(-620, -330, 1240, 660), ((RectTransform)stretched.transform).rect);   // the template's layout, kept
+        UIResouse.UnLoadUIPrefab("UI/Panels/UITestPanel");
+        Object.Destroy(stretched);
 
         SpriteAtlas atlas = null;
         UIResouse.GetAtlasSprite("UITestIcons", "sword", "UI/Panels/UITestPanel", a => atlas = a);
@@ -181,12 +187,16 @@ public class UITests
         fx.AddComponent<UIParticleScale>();
         var fps = new List<int>();
         FpsCompute.AddFpsChanged(f => fps.Add(f));
-        fx.AddComponent<FpsCompute>();
+        fx.AddComponent<FpsCompute>().showFps = true;
+        Application.targetFrameRate = 60;
         EngineLoop.RunFrames(1);
         Assert.Equal(1.125f, p1.transform.localScale.x, 4);
         Assert.Equal(2.25f, p2.transform.localScale.y, 4);
         EngineLoop.RunFrames(55);                                    // 0.02 s a frame: 50 fps, reported twice
         Assert.Equal(new[] { 50, 50 }, fps);
+        Assert.Equal("fps:50", GUI.labelText);                      // drawn from OnGUI: 50 against 60 is yellow
+        Assert.Equal(Color.yellow, GUI.labelStyle.normal.textColor);
+        Application.targetFrameRate = -1;
         FpsCompute.RemoveFpsChanged(null);
         Object.Destroy(fx);
         Root();

@@ -58,8 +58,11 @@ namespace SevenZip.Compression.LZMA
 
         public void SetDecoderProperties(byte[] properties) => m_Decoder.SetDecoderProperties(properties);
 
-        /// <summary>Decompresses outSize bytes from inStream onto outStream.</summary>
+        /// <summary>Decompresses outSize bytes (to the end marker when -1) from inStream onto outStream.</summary>
         public void Code(Stream inStream, Stream outStream, long inSize, long outSize, ICodeProgress progress)
-            => m_Decoder.Code(inStream, outStream, inSize, outSize, progress == null ? null : new Progress(progress));
+        {
+            if (outSize == 0) return;   // SharpCompress reads a size of 0 as "unknown"
+            m_Decoder.Code(inStream, outStream, inSize, outSize, progress == null ? null : new Progress(progress));
+        }
     }
 }

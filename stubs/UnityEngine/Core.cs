@@ -375,7 +375,7 @@ namespace UnityEngine
 
         protected internal Transform() { }
 
-        internal void CopyFrom(Transform o, bool hierarchy = true)
+        internal virtual void CopyFrom(Transform o, bool hierarchy = true)
         {
             m_LocalPosition = o.m_LocalPosition; m_LocalRotation = o.m_LocalRotation; m_LocalScale = o.m_LocalScale;
             if (!hierarchy) return;

@@ -8,6 +8,12 @@ namespace UnityEngine
         Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f), m_AnchorMax = new Vector2(0.5f, 0.5f), m_Pivot = new Vector2(0.5f, 0.5f);
         Vector2 m_SizeDelta = new Vector2(100f, 100f);
 
+        internal override void CopyFrom(Transform o, bool hierarchy = true)
+        {
+            base.CopyFrom(o, hierarchy);
+            if (o is RectTransform r) { m_AnchorMin = r.m_AnchorMin; m_AnchorMax = r.m_AnchorMax; m_Pivot = r.m_Pivot; m_SizeDelta = r.m_SizeDelta; }
+        }
+
         RectTransform parentRect => m_Parent as RectTransform;
         Vector2 parentSize => parentRect != null ? parentRect.rect.size : Vector2.zero;
         Vector2 anchorReference

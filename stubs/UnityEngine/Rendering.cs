@@ -119,6 +119,7 @@ namespace UnityEngine
         {
             foreach (var cam in allCameras.OrderBy(c => c.depth)) cam.Render();
             Gizmos.DrawAll();
+            GUI.DrawAll();
         }
 
         /// <summary>Renders the camera's image (a blank texture named after the camera) and hands it through the

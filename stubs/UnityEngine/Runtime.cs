@@ -49,6 +49,7 @@ namespace UnityEngine
         public static void Quit()
         {
             foreach (var mb in Object.FindObjectsOfType<MonoBehaviour>()) EngineLoop.Invoke(mb, "OnApplicationQuit");
+            PlayerPrefs.Save();
         }
     }
 

@@ -46,6 +46,11 @@ namespace Game.Comp
             _animators.Clear();
             _returnDirs.Clear();
             _returnPoses.Clear();
+            _speeds.Clear();
+            _state = 0;
+            _isMoving = false;
+            forward = Vector3.zero;
+            base.ResetData();
         }
 
         public override void GiveUp()
@@ -55,6 +60,8 @@ namespace Game.Comp
             _animators = null;
             _returnDirs = null;
             _returnPoses = null;
+            _speeds = null;
+            base.GiveUp();
         }
 
         public void Init(float inR, float outR, float maxR)

@@ -59,6 +59,8 @@ namespace Game.Comp
             }
             _agent = null;
             speed = 0;
+            _leaderMoving = true;
+            _endCallback = null;
             base.Removed();
         }
 

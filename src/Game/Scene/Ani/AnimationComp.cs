@@ -68,8 +68,8 @@ namespace Game.Scene.Ani
         private void RePlayAnimation(object args, float delta)
         {
             RePlayerAnimation();
-            // Runs after the replay and sets every state's speed to m_AniSpeed, overwriting the
-            // speed that the replayed call set.
+            // Runs after the replay and sets every state's speed to m_AniSpeed (negated in reverse
+            // play), overwriting the speed that the replayed call set.
             ReSetPlayAnimationSpeed();
         }
 
@@ -461,7 +461,7 @@ namespace Game.Scene.Ani
             // Applied to every state on the model, not just the current one.
             foreach (AnimationState animState in anim)
             {
-                animState.speed = m_AniSpeed;
+                animState.speed = m_bIsPlayback ? -m_AniSpeed : m_AniSpeed;
             }
         }
 
