@@ -46,6 +46,19 @@ public class FrameworkTests
         GI.evtMgr.Event(90002);
         Assert.Equal(new[] { "c", "once", "c" }, log);
         GI.evtMgr.Off(90002, c);
+
+        // A listener adding a lower-priority one runs once; a once-listener dispatching again leaves the outer dispatch whole.
+        log.Clear();
+        EvtCallback low = (v, p) => log.Add("low");
+        GI.evtMgr.On(90004, (v, p) => { log.Add("add"); GI.evtMgr.On(90004, low); }, null, 5);
+        GI.evtMgr.On(90004, c, null, 9);
+        GI.evtMgr.Event(90004);
+        GI.evtMgr.Event(90004);
+        GI.evtMgr.On(90005, c);
+        GI.evtMgr.Once(90005, (v, p) => { log.Add("once"); GI.evtMgr.Event(90005); }, null, 1);
+        GI.evtMgr.On(90005, low, null, 2);
+        GI.evtMgr.Event(90005);
+        Assert.Equal(new[] { "add", "c", "low", "add", "c", "c", "once", "c", "low", "low" }, log);
     }
 
     [Fact]
@@ -82,6 +95,23 @@ public class FrameworkTests
         t.ClearUpdateTimer(key);
         EngineLoop.RunFrames(10);
         Assert.Equal((1, 8), (once, loop));
+
+        // Covering a method again with a new delegate and priority keeps one timer, which a clear takes out whole (the
+        // later timers run on); a 0 interval loop runs once a frame; DoFrameNext from a timer callback waits a frame.
+        int ticks = 0, zero = 0, next = 0;
+        void Tick(object a, float dt) => ticks++;
+        void Zero(object a, float dt) { if (++zero == 10) t.ClearUpdateTimerFunc(Zero); }
+        t.DoFrameLoop(1, Tick);
+        t.DoFrameLoop(1, Tick, null, 0, true, false, 5);
+        t.DoLoop(0, Zero, null, 0, true, false, 9);
+        t.DoFrameOnce(1, (a, dt) => t.DoFrameNext((b, d) => next++));
+        EngineLoop.RunFrames(1);
+        Assert.Equal((1, 1, 0), (ticks, zero, next));
+        t.ClearUpdateTimerFunc(Tick);
+        EngineLoop.RunFrames(2);
+        t.ClearUpdateTimerFunc(Zero);
+        EngineLoop.RunFrames(2);
+        Assert.Equal((1, 3, 1), (ticks, zero, next));
     }
 
     class Counted : RecyclableObj

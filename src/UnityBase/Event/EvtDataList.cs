@@ -86,6 +86,9 @@ namespace UnityBase.Event
 
         public void Event(object value = null)
         {
+            // A listener may dispatch this event again; only the outermost call ends the
+            // dispatch and removes the cleared entries.
+            bool outer = !evting;
             evting = true;
             for (int i = 0; i < Count;)
             {
@@ -102,11 +105,20 @@ namespace UnityBase.Event
                         hasDirty = true;
                     }
                     callback?.Invoke(value, attachParam);
+                    // A listener added by the callback with a lower priority is inserted before
+                    // this entry and shifts it; go on after the entry's new place.
+                    if (i >= Count || this[i] != evd)
+                    {
+                        i = IndexOf(evd);
+                    }
                 }
                 ++i;
             }
-            evting = false;
-            CheckDirty();
+            if (outer)
+            {
+                evting = false;
+                CheckDirty();
+            }
         }
 
         public void CheckDirty()

@@ -97,12 +97,13 @@ namespace UnityBase.Timer
                         // A repeating timer catches up: if several periods passed since the last
                         // pass, it fires once per missed period in this pass. The loop stops if
                         // the callback clears, pauses, or stops repeating the timer. With a delay
-                        // of 0, exeTime never passes efT, so only one of those exits ends the
-                        // loop.
+                        // of 0 it fires once per pass.
                         while (efT >= handler.exeTime && _handlerDic.ContainsKey(key) && handler.repeat && !handler.isDisposed && !handler.isPaused)
                         {
                             handler.exeTime += handler.delay;//先更新时间,再执行
                             method(args, _delta);
+                            if (handler.delay <= 0)
+                                break;
                         }
                     }
                     else
@@ -150,8 +151,7 @@ namespace UnityBase.Timer
             }
             else
             {
-                // Each new key is a boxed uint. Since it is an object, a key only matches when the
-                // same returned object is passed back.
+                // Each new key is a boxed uint; keys match by their value.
                 key = _index++;
             }
 
@@ -160,6 +160,8 @@ namespace UnityBase.Timer
                 _currTimer = UnityEngine.Time.time;
             }
 
+            if (handler != null && handler.isDisposed)
+                _count++;
             if (handler == null)
             {
                 handler = UB.objPool.GetObj<TimerHandler>();
@@ -201,7 +203,7 @@ namespace UnityBase.Timer
             for (int i = _hanlerList.Count - 1; i >= 0; i--)
             {
                 newKey = _hanlerList[i];
-                if (newKey == key)
+                if (newKey.Equals(key))
                 {
                     oldIndex = i;
                 }
@@ -256,7 +258,7 @@ namespace UnityBase.Timer
         {
             TimerHandler handler = null;
             _handlerDic.TryGetValue(key, out handler);
-            if (handler == null)
+            if (handler == null || handler.isDisposed)
                 return;
 
             handler.Clear();

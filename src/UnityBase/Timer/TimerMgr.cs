@@ -88,10 +88,9 @@ namespace UnityBase.Timer
         }
         public object DoFrameNext(OnTimerEvent method, object args = null, float delay = 0.0f, bool cover = true, bool forceRun = false, int priority = 0)
         {
-            // Frame timer with zero interval, due on the frame count after the next one: Create
-            // sets exeTime to the current frame, and DoUpdate increments the frame before it
-            // compares.
-            return updateCtrl.Create(true, false, 0, method, args, delay, cover, forceRun, priority);
+            // Frame timer due on the next frame count: Create sets exeTime one past the current
+            // frame, so a call made by a timer callback doesn't fire in the same pass.
+            return updateCtrl.Create(true, false, 1, method, args, delay, cover, forceRun, priority);
         }
         public object DoFrameLoop(float frequence, OnTimerEvent method, object args = null, float delay = 0.0f, bool cover = true, bool forceRun = false, int priority = 0)
         {
@@ -169,7 +168,7 @@ namespace UnityBase.Timer
         }
         public object DoFixedFrameNext(OnTimerEvent method, object args = null, float delay = 0.0f, bool cover = true, bool forceRun = false, int priority = 0)
         {
-            return fixedUpdateCtrl.Create(true, false, 0, method, args, delay, cover, forceRun, priority);
+            return fixedUpdateCtrl.Create(true, false, 1, method, args, delay, cover, forceRun, priority);
         }
         public object DoFixedFrameLoop(float frequence, OnTimerEvent method, object args = null, float delay = 0.0f, bool cover = true, bool forceRun = false, int priority = 0)
         {
@@ -244,7 +243,7 @@ namespace UnityBase.Timer
         }
         public object DoLateFrameNext(OnTimerEvent method, object args = null, float delay = 0.0f, bool cover = true, bool forceRun = false, int priority = 0)
         {
-            return laterUpdateCtrl.Create(true, false, 0, method, args, delay, cover, forceRun, priority);
+            return laterUpdateCtrl.Create(true, false, 1, method, args, delay, cover, forceRun, priority);
         }
         public object DoLateFrameLoop(float frequence, OnTimerEvent method, object args = null, float delay = 0.0f, bool cover = true, bool forceRun = false, int priority = 0)
         {
