@@ -85,9 +85,9 @@ public class GameConst
 
 		for (int i = 0; i < tempStrs.Length; i++)
 		{
-			// Splits on every '=', so "a=b=c" stores only "b". A later duplicate key overwrites
+			// Splits on the first '=', so "a=b=c" stores "b=c". A later duplicate key overwrites
 			// the earlier one.
-			string[] args = tempStrs[i].Split('=');
+			string[] args = tempStrs[i].Split(new[] { '=' }, 2);
 			if (args.Length >= 2)
 			{
 				gameVals[args[0]] = args[1];

@@ -65,6 +65,7 @@ public class GameInit : MonoBehaviour
     long totalSize = 0;
     long hasDownSize = 0;
     bool zipfileWWWerror = false;
+    bool updateFileError = false;
     string zipTextContent = null;
     Stopwatch stopWatch;
     private float time = 0;
@@ -199,7 +200,7 @@ public class GameInit : MonoBehaviour
                     Dictionary<string, string> dic = new Dictionary<string, string>();
                     for (int i = 1; i < strs.Length; i++)
                     {
-                        var strs2 = strs[i].Split(new[] { '=' });
+                        var strs2 = strs[i].Split(new[] { '=' }, 2);
                         if (strs2.Length >= 2)
                         {
                             dic[strs2[0]] = strs2[1];
@@ -432,8 +433,9 @@ public class GameInit : MonoBehaviour
                         }
 
                         using (var sw = File.Create(entryFilePath))
+                        using (var input = zf.GetInputStream(entry))
                         {
-                            StreamUtils.Copy(zf.GetInputStream(entry), sw, buffer);
+                            StreamUtils.Copy(input, sw, buffer);
                         }
 
                     }
@@ -638,7 +640,9 @@ public class GameInit : MonoBehaviour
                 }
 
 
-                totalSize += sizeFileDict[key];
+                long size;
+                sizeFileDict.TryGetValue(key, out size);
+                totalSize += size;
             }
         }
         Debug.Log("total size " + totalSize);
@@ -660,7 +664,15 @@ public class GameInit : MonoBehaviour
             m_HttpRequestForHot = new HttpRequest(fileUrl, item.Value, data, OnUpdateCompleted, OnUpdateing, OnUpdateError);
             m_HttpRequestForHot.StartDownloadAsyn();
 
-            while (!IsDownOK(item.Key)) { yield return new WaitForEndOfFrame(); }
+            while (!IsDownOK(item.Key))
+            {
+                if (updateFileError)
+                {
+                    OnUpdateFailed(fileUrl);
+                    yield break;
+                }
+                yield return new WaitForEndOfFrame();
+            }
 
             filesText_bak = filesText_bak.Replace(item.Key + "|0", item.Key + "|" + filesDict[item.Key]);
 
@@ -716,12 +728,12 @@ public class GameInit : MonoBehaviour
 
     bool IsDownOK(string file)
     {
-        return downloadFiles.Contains(file);
+        lock (downloadFiles) return downloadFiles.Contains(file);
     }
 
     void OnUpdateCompleted(NotiData data)
     {
-        downloadFiles.Add(data.mName);
+        lock (downloadFiles) downloadFiles.Add(data.mName);
         Debug.Log("OnUpdateCompleted:      " + data.mName);
     }
 
@@ -744,7 +756,8 @@ public class GameInit : MonoBehaviour
 
     void OnUpdateError(Exception e)
     {
-        throw e;
+        Debug.LogError(e);
+        updateFileError = true;
     }
 
 

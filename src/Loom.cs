@@ -18,6 +18,11 @@ public class Loom : MonoBehaviour
     
     private static Loom sCurrent;
     private static bool sInitialized;
+    // Engine time and frame count may only be read on the main thread; other threads take them
+    // as of the last Update.
+    private static Thread sMainThread;
+    private float mTime;
+    private int mFrameCount;
 
     /// <summary>
     /// Outside play mode this returns without setting sInitialized, so a later call during play can
@@ -53,6 +58,7 @@ public class Loom : MonoBehaviour
     {
         sCurrent = this;
         sInitialized = true;
+        sMainThread = Thread.CurrentThread;
         DontDestroyOnLoad(this);
     }
 
@@ -72,7 +78,7 @@ public class Loom : MonoBehaviour
             Current.mDelayed.EnqueueSafe(
                 new DelayedQueueItem
                 {
-                    Time = Time.time + time,
+                    Time = (Thread.CurrentThread == sMainThread ? Time.time : Current.mTime) + time,
                     Action = action
                 });
         }
@@ -93,7 +99,7 @@ public class Loom : MonoBehaviour
                 new DelayedQueueItem
                 {
                     IsDelayFrame = true,
-                    Frame = Time.frameCount + delayFrame,
+                    Frame = (Thread.CurrentThread == sMainThread ? Time.frameCount : Current.mFrameCount) + delayFrame,
                     Action = action
                 });
         }
@@ -153,6 +159,8 @@ public class Loom : MonoBehaviour
 
     void Update()
     {
+        mTime = Time.time;
+        mFrameCount = Time.frameCount;
         while (mActions.TryDequeue(out var action))
         {
             action();

@@ -40,7 +40,7 @@ public class MD5Helper
     {
         try
         {
-            FileStream file = new FileStream(path, FileMode.Open);
+            using FileStream file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
             MD5 md5 = new MD5CryptoServiceProvider();
             byte[] retVal = md5.ComputeHash(file);
             file.Close();

@@ -31,7 +31,8 @@ public abstract class MonoSingleton<T> :MonoBehaviour where T:MonoSingleton<T>
 		get
 		{
 			// Lookup order: an existing object in the scene, then a new GameObject named
-			// "SingletonOf" plus the type name. Init runs once, when the reference is first set.
+			// "SingletonOf" plus the type name. Init runs once: here for a found object, in Awake
+			// for a new one.
 			if(m_Instance == null)
 			{
 				m_Instance = FindObjectOfType(typeof(T)) as T;
@@ -39,7 +40,10 @@ public abstract class MonoSingleton<T> :MonoBehaviour where T:MonoSingleton<T>
 				{
 					m_Instance = new GameObject("SingletonOf"+typeof(T),typeof(T)).GetComponent<T>();
 				}
-				m_Instance.Init();
+				else
+				{
+					m_Instance.Init();
+				}
 			}
 			return m_Instance;
 		}

@@ -85,6 +85,7 @@ public class AdTests
         Application.LogCallback log = (m, st, t) => logs.Add(m);
         GI.evtMgr.On(12, cb);
         Application.logMessageReceived += log;
+        var platform = Application.platform;
         try
         {
             GI.platformMgr.OnRecvPlatformMsg("12|a|b");
@@ -99,11 +100,21 @@ public class AdTests
             GI.platformMgr.CallMethod("Share", "hi");
             Assert.Contains(logs, l => l.EndsWith("currentActivity.Call Vibrate()"));
             Assert.Contains(logs, l => l.EndsWith("currentActivity.Call Share(hi)"));
+
+            Assert.Equal(EPlatform.Editor, GI.platformMgr.platform);   // the boot's Init on a desktop player
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            GI.platformMgr.Init();
+            Assert.True(GI.platformMgr.isIOS);
+            Application.platform = RuntimePlatform.Android;
+            GI.platformMgr.Init();
+            Assert.True(GI.platformMgr.isAndroid);
         }
         finally
         {
             Application.logMessageReceived -= log;
             GI.evtMgr.Off(12, cb);
+            Application.platform = platform;
+            GI.platformMgr.Init();
         }
     }
 }

@@ -195,6 +195,11 @@ public class FrameworkTests
         Assert.StartsWith("md5file() fail", Assert.Throws<Exception>(() => MD5Helper.md5ByFile(path)).Message);
     }
 
+    class CountedSingleton : MonoSingleton<CountedSingleton> { public int inits; public override void Init() => inits++; }
+
+    [Fact]
+    public void SingletonMadeOnFirstUseInitialisesOnce() => Assert.Equal(1, CountedSingleton.instance.inits);
+
     [Fact]
     public void LoomRunsWorkerResultsOnTheMainThread()
     {
@@ -231,7 +236,7 @@ public class FrameworkTests
         {
             GameConst.SetGameVals("android_cdn_root=http://localhost:8000/\r\npart_url=part/\nfw_x=b=c\nnot a pair\n\nabtest=true\ngm=True\nfw_y=1\nfw_y=2");
             Assert.Equal("http://localhost:8000/part/", GameConst.partresourcesUrl);
-            Assert.Equal(("b", "2", null), (GameConst.GetGameVals("fw_x"), GameConst.GetGameVals("fw_y"), GameConst.GetGameVals("fw_none")));
+            Assert.Equal(("b=c", "2", null), (GameConst.GetGameVals("fw_x"), GameConst.GetGameVals("fw_y"), GameConst.GetGameVals("fw_none")));
             Assert.True(GameConst.OpenABTest);
             Assert.False(GameConst.OpenGM);
             Assert.Contains(errors, m => m.Contains("unvalid line: not a pair"));

@@ -47,6 +47,15 @@ public class NetTests
         Assert.Contains("[lua] updated", run);
         Assert.DoesNotContain(cdn.Log, p => p.StartsWith("/update_all/lua/"));
 
+        // a changed entry with no size column is fetched; a listed file missing on the server fails the update, and the game starts
+        cdn.Put("update_all/lua/lua1/Extra.lua", "return 43\n");
+        var luaInit = File.ReadAllLines(Path.Combine(cdn.Dir, "update_all/files.txt"))[0];
+        cdn.Put("update_all/files.txt", luaInit + "\nlua/lua1/Extra.lua|changed\n" + Line("lua/lua1/Gone.lua", new byte[1]));
+        run = TestEnv.RunHost(root, 150);
+        Assert.Equal("return 43\n", File.ReadAllText(Path.Combine(data, "lua/lua1/Extra.lua")));
+        Assert.Contains("[host] progress 100 更新失败", run);
+        Assert.Contains("[lua] updated", run);
+
         cdn.Dispose();
         run = TestEnv.RunHost(root, 150);
         Assert.Contains("[host] progress 100 更新失败", run);

@@ -36,8 +36,19 @@ namespace Game.Platform
             if(GI.util.isGameEnv)
                 DontDestroyOnLoad(this);
             // The platform is Editor from field initialisation until Init runs. After Init it is
-            // always Android.
-            _eplatform = EPlatform.Android;
+            // Android or iOS on those devices, else Editor.
+            switch (Application.platform)
+            {
+                case RuntimePlatform.Android:
+                    _eplatform = EPlatform.Android;
+                    break;
+                case RuntimePlatform.IPhonePlayer:
+                    _eplatform = EPlatform.iOS;
+                    break;
+                default:
+                    _eplatform = EPlatform.Editor;
+                    break;
+            }
         }
         /// <summary>
         /// Expects "type|payload" with an integer type. "12|a|b" raises event 12 with "a|b",
