@@ -102,6 +102,7 @@ public class EarthDragComp : MonoBehaviour
                 {
                     axisX = 0;
                     axisY = 0;
+                    cXY = 0;
                     canDrag = true;
                     startPos = Input.mousePosition;
 
@@ -137,11 +138,12 @@ public class EarthDragComp : MonoBehaviour
             transform.rotation =
                 Quaternion.Lerp(transform.rotation, rollQuaternion, Time.deltaTime * posSpeed);
             // Yaws are floored before comparing. For example, 123.7 and 124.2 become 123 and 124,
-            // and a difference of 1 is within the default minPoor, so the snap ends.
+            // and a difference of 1 is within the default minPoor, so the snap ends. The
+            // difference is taken the short way round, so 359 and 0 also differ by 1.
             var a = Math.Floor(transform.eulerAngles.y);
             var b = Math.Floor(rollQuaternion.eulerAngles.y);
 
-            if (Math.Abs(a - b) <= minPoor)
+            if (Math.Abs(Mathf.DeltaAngle((float)a, (float)b)) <= minPoor)
             {
                 isLocation = false;
             }

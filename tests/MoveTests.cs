@@ -109,6 +109,13 @@ public class MoveTests
         var at = so.position;
         EngineLoop.RunFrames(5);
         Near(at, so.position);
+
+        target.position = new Vector3(10, 3, 10);                 // a raised target: the orbit stays level at its height
+        ra.SetAroundTarget(target.transform, 5, 90);
+        EngineLoop.RunFrames(40);
+        flat = so.position - target.position; flat.y = 0;
+        Assert.Equal(5f, flat.magnitude, 3);
+        Assert.Equal(5f, so.position.y, 3);
         GI.soMgr.RecycleObj(so); GI.soMgr.RecycleObj(target);
     }
 
@@ -149,6 +156,17 @@ public class MoveTests
         EngineLoop.RunUntil(() => done > 0, 100);
         Assert.InRange(so.position.x, 10f, 10.11f);
         Assert.InRange(so.position.y, -0.16f, 0.01f);              // the last frame may overshoot by one step
+
+        so.position = new Vector3(0, 2, 0);                        // a raised target point: the same 10 units across
+        pm.MoveTo(new Vector3(10, 5, 0), 3, 2, (id, ok) => done++);
+        EngineLoop.RunFrames(50);
+        Near(new Vector3(5, 5, 0), so.position, 0.01f);
+        EngineLoop.RunUntil(() => done > 1, 100);
+        so.position = new Vector3(0, 2, 0);                        // no move time: MOVE_SPEED, 1 unit a second
+        pm.MoveTo(new Vector3(2, 0, 0), 3, callBack: (id, ok) => done++);
+        EngineLoop.RunFrames(50);
+        Near(new Vector3(1, 5, 0), so.position, 0.01f);
+        EngineLoop.RunUntil(() => done > 2, 100);
         Object.DestroyImmediate(ground);
 
         so.position = Vector3.zero;
@@ -158,7 +176,7 @@ public class MoveTests
         EngineLoop.RunFrames(25);
         Near(new Vector3(2.5f, 3.75f, 0), so.position, 0.01f);
         Assert.True(so.forward.x > 0.6f && so.forward.y > 0.6f);  // rising at 45°
-        EngineLoop.RunUntil(() => done > 1, 100);
+        EngineLoop.RunUntil(() => done > 3, 100);
         Near(new Vector3(10, 0, 0), so.position);
         GI.soMgr.RecycleObj(so);
     }
@@ -178,6 +196,11 @@ public class MoveTests
         Assert.Equal(1, ends);
         Near(new Vector3(10, 0, 0), so.position);
         Assert.Equal(30f, so.eulerAngles.x, 2);
+
+        so.eulerAngles = new Vector3(-10, 0, 0);                  // reads back 350: tilts up the short way
+        pc.Start(new[] { Vector3.zero, new Vector3(10, 0, 0) }, 30, 1);
+        EngineLoop.RunFrames(25);
+        Assert.Equal(10f, so.eulerAngles.x, 2);
         GI.soMgr.RecycleObj(so);
     }
 }

@@ -79,6 +79,11 @@ public class NavTests
         mv.Start();
         EngineLoop.RunFrames(60);
         Near(target.position, so.position);
+        mv.Stop();                                                // a destination given while stopped is walked to on start
+        mv.SetDest(new Vector3(0, 0, -7));
+        mv.Start();
+        EngineLoop.RunFrames(60);
+        Near(new Vector3(0, 0, -7), so.position);
 
         var so2 = So(Vector3.zero);
         var mv2 = so2.AddComponent<MonsterMoveComp2>("MonsterMoveComp2");
@@ -152,6 +157,10 @@ public class NavTests
         Assert.Equal(1.5f, role.y, 3);
         // Each frame closes rotateSpeed * dt of the gap: 90 * (1 - 0.96^~100) is about 88.5 (with x1 it would be about 78).
         Assert.InRange(carrier.eulerAnglesY, 86f, 90f);
+        carrier.eulerAnglesY = 350;                               // across 0/360: turns 20 degrees, not 340 back
+        target.eulerAngles = new Vector3(0, 10, 0);
+        EngineLoop.RunFrames(10);
+        Assert.True(carrier.eulerAnglesY > 350 || carrier.eulerAnglesY < 10, carrier.eulerAnglesY.ToString());
         comp.RemoveRole(role);
         Free(role, carrier);
     }
@@ -193,6 +202,10 @@ public class NavTests
         comp.InitPos(new Vector3(-10, 0, 5));
         EngineLoop.RunFrames(30);
         Near(new Vector3(-10, 0, 5), Flat(centre2.position));
+        comp.OnMove(0, -1);                                       // the leader is the role on -z, the last one
+        comp.RemoveRole(roles2[0]);                               // a role before it leaves: the leader walks on, then the squad
+        EngineLoop.RunFrames(50);
+        Assert.True(roles2[3].z < 1 && centre2.z < 3, $"{roles2[3].position} {centre2.position}");
         comp.ClearAll();
         Free(roles2);
         Free(centre2);

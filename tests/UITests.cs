@@ -271,6 +271,17 @@ public class UITests
         Assert.Equal((1280 - 20 - 640) * 5 / 30f, arrow.localPosition.y, 2);   // the line from the centre, met at the edge less half a size
         Assert.Equal(Mathf.Atan2(5, 30) * Mathf.Rad2Deg, rotate.localEulerAngles.z, 1);
 
+        target.transform.position = new Vector3(-2, 30, 0);          // off the top, left of the centre: the left edge
+        EngineLoop.RunFrames(2);
+        Assert.Equal(-(640 - 40 * 1.5f / (720f / 1280f)), arrow.localPosition.x, 3);
+        Assert.InRange(rotate.localEulerAngles.z, 90f, 180f);
+
+        target.transform.position = new Vector3(30, 0, -20);         // behind the camera and to the right: the right edge, level
+        EngineLoop.RunFrames(2);
+        Assert.Equal(640 - 40 * 1.5f / (720f / 1280f), arrow.localPosition.x, 3);
+        Assert.Equal(0f, arrow.localPosition.y, 2);
+        Assert.Equal(0f, rotate.localEulerAngles.z, 1);
+
         target.transform.position = new Vector3(0, 0, -20);          // behind the camera, projected mid-screen
         EngineLoop.RunFrames(2);
         Assert.True(arrow.gameObject.activeSelf);

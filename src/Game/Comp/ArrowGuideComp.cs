@@ -56,9 +56,10 @@ namespace Game.Comp
             }
             if (pos.z < 0f)
             {
-                // A point behind the camera projects mirrored. Negating it puts the arrow on the
-                // side where the target actually lies.
-                pos *= -1;
+                // A point behind the camera projects mirrored through the screen centre. Mirroring
+                // it back puts the arrow on the side where the target actually lies.
+                pos.x = Screen.width - pos.x;
+                pos.y = Screen.height - pos.y;
             }
             var start_pos = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
             var dir = (pos - start_pos);
@@ -70,7 +71,7 @@ namespace Game.Comp
             var per = Math.Abs(dir.y / dir.x);
             var arrowsize = arrows.GetComponent<RectTransform>().sizeDelta.x;
             Vector3 v3;
-            if (pos.x < 0f)
+            if (pos.x < start_pos.x)
             {
                 // Only y of the result is used, as an offset from centre. Example: centre
                 // (960,540), pos (-500,800), v 50 gives the factor 910/1460 ≈ 0.623, so y ≈ 162. x

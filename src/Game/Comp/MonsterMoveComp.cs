@@ -67,6 +67,8 @@ namespace Game.Comp
 					if (value)
 					{
 						DoMove();
+						// A destination stored while stopped is handed to the agent on start.
+						if (moveType == MoveType.Dest) _agent.SetDestination(_dest);
 					}
 				}
 			}
@@ -95,6 +97,8 @@ namespace Game.Comp
 			_agent.avoidancePriority = avoidancePriority;
 			_agent.stoppingDistance = 0.1f;
 			this.DoMove();
+			// A destination stored before the agent existed is handed to it now.
+			if (isRun && moveType == MoveType.Dest) _agent.SetDestination(_dest);
 		}
 
 		public override void Removed()
@@ -130,7 +134,7 @@ namespace Game.Comp
 		private void DoMove()
 		{
 			// Only target mode is re-pathed each update, because a fixed destination is set once
-			// in SetDest.
+			// in SetDest, or on start or add when it was stored before.
 			if (moveType == MoveType.Target && _target)
 			{
 				_agent.SetDestination(_target.position);

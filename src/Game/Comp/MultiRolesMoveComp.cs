@@ -49,6 +49,8 @@ namespace Game.Comp
             _speeds.Clear();
             _state = 0;
             _isMoving = false;
+            _leaderIndex = 0;
+            _leaderRole = null;
             forward = Vector3.zero;
             base.ResetData();
         }
@@ -123,6 +125,17 @@ namespace Game.Comp
                 _speeds.RemoveAt(i);
                 _returnDirs.RemoveAt(i);
                 _returnPoses.RemoveAt(i);
+                // The leader index follows its role down the list. Without its leader the
+                // formation moves as a whole, as when the leader leaves its slot.
+                if (i < _leaderIndex)
+                {
+                    --_leaderIndex;
+                }
+                else if (i == _leaderIndex)
+                {
+                    _leaderIndex = 0;
+                    if (_state == 1) _state = 2;
+                }
             }
         }
 
@@ -153,6 +166,8 @@ namespace Game.Comp
             if (_roles.Count == 1)
             {
                 _roles[0].position = _so.position;
+                // A single returning role is back at once, so the formation is idle again.
+                if (!dir) _state = 0;
                 return;
             }
 

@@ -70,12 +70,13 @@ namespace Game.Comp
             GI.util.tv3.Set(m_targetPos.x, 100, m_targetPos.z);
             m_targetY = GI.util.GetGroundY(GI.util.tv3);
             dis_y = m_startPos.y - m_targetY;
-            // The start is flattened to y=0 before measuring, so m_dis includes targetPos.y as a
-            // vertical part; it only equals the horizontal span when targetPos.y is 0.
-            GI.util.tv3.Set(m_startPos.x, 0, m_startPos.z);
+            // The start is taken at the target's height before measuring, so m_dis is the
+            // horizontal span that Update travels.
+            GI.util.tv3.Set(m_startPos.x, m_targetPos.y, m_startPos.z);
             m_dis = Vector3.Distance(GI.util.tv3, m_targetPos);
-            // A move time of zero makes the speed infinite or NaN.
-            m_MoveSpeed = m_dis / moveTime;
+            // A move time of zero, the default, moves at MOVE_SPEED instead.
+            if (moveTime <= 0) m_moveTime = m_dis / MOVE_SPEED;
+            m_MoveSpeed = moveTime > 0 ? m_dis / moveTime : MOVE_SPEED;
             ChangePoint();
         }
 
@@ -112,10 +113,11 @@ namespace Game.Comp
             (this.owner as SceneObject).position = calcPos;
 
 
-            // The end is decided by distance covered, not by elapsed time, and the last frame may
-            // overshoot the target by one step.
+            // The end is decided by distance covered, not by elapsed time; the last frame, which
+            // may overshoot by one step, is put on the landing point.
             if (currDistance >= m_dis)
             {
+                (this.owner as SceneObject).position = new Vector3(m_targetPos.x, m_targetY, m_targetPos.z);
                 MoveSuccess();
             }
         }

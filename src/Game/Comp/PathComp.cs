@@ -71,8 +71,8 @@ namespace Game.Comp
                 }
                 _pathTransform.position = BezierVector3(ratio, paths);
                 // Only the X euler angle is interpolated; Y and Z are kept. Euler X reads back in
-                // 0..360, so a start of -10 becomes 350 and the lerp takes the long way.
-                GI.util.tv3.Set(Mathf.Lerp(_startRX, _toRX, ratio), _pathTransform.eulerAngles.y, _pathTransform.eulerAngles.z);
+                // 0..360, so a start of -10 becomes 350; the lerp takes the short way round.
+                GI.util.tv3.Set(Mathf.LerpAngle(_startRX, _toRX, ratio), _pathTransform.eulerAngles.y, _pathTransform.eulerAngles.z);
                 _pathTransform.eulerAngles = GI.util.tv3;
                 if (_passTime > _duringTime)
                 {

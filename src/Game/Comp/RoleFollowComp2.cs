@@ -55,9 +55,9 @@ namespace Game.Comp
             }
 
             _so.position = _target.position - _target.forward * _r;
-            float eularY = _target.eulerAngles.y - _so.eulerAnglesY;
-            // Eases yaw toward the target by deltaTime times rotateSpeed times the gap each frame:
-            // a 30 degree gap at 0.02 s and rotateSpeed 1 turns 0.6 degrees.
+            float eularY = Mathf.DeltaAngle(_so.eulerAnglesY, _target.eulerAngles.y);
+            // Eases yaw toward the target by deltaTime times rotateSpeed times the gap each frame,
+            // the short way round: a 30 degree gap at 0.02 s and rotateSpeed 1 turns 0.6 degrees.
             _so.eulerAnglesY += eularY * Time.deltaTime * _rotateSpeed;
         }
 

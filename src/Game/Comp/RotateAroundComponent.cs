@@ -100,9 +100,9 @@ namespace Game.Comp
                     ratio = 1;
                 }
                 Quaternion rotation = Quaternion.AngleAxis(m_Speed * Time.deltaTime, Vector3.up);       //自转Quaternion  
-                // Own height is flattened to 0 before taking the direction, but the target's
-                // height is not, so a raised target tilts the radius vector.
-                UB.ubUtil.tv3.Set(_rotateTransform.position.x, 0, _rotateTransform.position.z);
+                // Own height is taken as the target's before taking the direction, so the radius
+                // vector stays horizontal.
+                UB.ubUtil.tv3.Set(_rotateTransform.position.x, m_TargetTrasform.position.y, _rotateTransform.position.z);
                 Vector3 tr = Vector3.Normalize(UB.ubUtil.tv3 - m_TargetTrasform.position) * m_Radius;   //从目标指向自身的长度等于半径的向量  
                 // _offset is added after rotating, so it shifts the whole orbit rather than
                 // turning with it.
@@ -118,7 +118,7 @@ namespace Game.Comp
         public void RotateAroundByPointByDistance(Transform selfTrans, Vector3 point, Vector3 axis, float distance, float angle)
         {
             Quaternion rotation = Quaternion.AngleAxis(angle, axis);       //自转Quaternion  
-            UB.ubUtil.tv3.Set(selfTrans.position.x, 0, selfTrans.position.z);
+            UB.ubUtil.tv3.Set(selfTrans.position.x, point.y, selfTrans.position.z);
             Vector3 tr = Vector3.Normalize(UB.ubUtil.tv3 - point) * distance;   //从目标指向自身的长度等于distance的向量  
             selfTrans.position = rotation * tr + point + _offset;         //计算绕目标旋转后的坐标  
         }
