@@ -44,6 +44,8 @@ public class AnimTests
         Assert.False(anim["atk"].enabled);
         var end = got.Last();
         Assert.Equal((AniEvent.AE_ANIMATION_END, "walk", "atk"), (end.e, end.d.preAnimName, end.d.nowAnimName));
+        EngineLoop.RunFrames(3);
+        Assert.Single(got, g => g.e == AniEvent.AE_ANIMATION_END);   // once, not on every tick
 
         got.Clear();
         so.PlayAnimation("nope", 0f);
@@ -64,8 +66,53 @@ public class AnimTests
 
         so.PauseAnimation();
         Assert.False(so.IsAnimationPlay());
-        so.ContinueAnimation();
-        Assert.True(so.IsAnimationPlay() && anim["walk"].enabled);
+        EngineLoop.RunFrames(3);
+        so.ContinueAnimation();   // the reversed atk goes on where it paused
+        Assert.True(so.IsAnimationPlay() && anim["atk"].enabled && !anim["walk"].enabled);
+        Assert.Equal(0.2f, anim["atk"].time, 3);
+    }
+
+    static Animation Body(string url)
+    {
+        var body = new GameObject(url);
+        var anim = body.AddComponent<Animation>();
+        anim.AddClip(Clip("walk", 1f), "walk");
+        anim.AddClip(Clip("atk", 0.5f), "atk");
+        GI.soMgr.RecycleSceneGo(url, body);
+        return anim;
+    }
+
+    [Fact]
+    public void AnimationComp_replays_a_buffered_play_once_forward_and_starts_clean_from_the_pool()
+    {
+        TestEnv.Boot();
+        var so = GI.soMgr.GetFreeObj<AniObject>();
+        so.Init();
+        so.needRecycleRes = true;
+        so.PlayBackAnimation("atk", 0f);   // no body yet: both kept, the later one wins
+        so.PlayLoopAnimation("walk", 0f);
+        var anim = Body("test/aniBody1");
+        so.SetModelUrl("test/aniBody1");
+        EngineLoop.RunFrames(2);
+        Assert.True(anim["walk"].enabled);
+        Assert.Equal((1f, 1f), (anim["walk"].speed, so.animComp.GetPlayAnimationSpeed()));   // forward
+
+        so.PlayLoopAnimation("atk", 0f);
+        var anim2 = Body("test/aniBody2");
+        so.SetModelUrl("test/aniBody2");   // a later body change replays nothing stale
+        EngineLoop.RunFrames(2);
+        Assert.Equal("atk", so.animName);
+        Assert.False(anim2["walk"].enabled);
+
+        var comp = so.animComp;
+        so.PlayBackAnimation("walk", 0f);
+        comp.SetPlayAnimationSpeed(2f);
+        GI.soMgr.RecycleObj(so);
+        var so2 = GI.soMgr.GetFreeObj<AniObject>();
+        so2.Init();
+        Assert.Same(comp, so2.animComp);
+        Assert.Equal(1f, comp.GetPlayAnimationSpeed());   // no reverse or speed left from the last owner
+        GI.soMgr.RecycleObj(so2);
     }
 
     [Fact]

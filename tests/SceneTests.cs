@@ -96,6 +96,8 @@ public class SceneTests
             Assert.Null(GI.soMgr.GetObj(9103));
             Assert.Equal(0, gone.id);
             Assert.Same(gone, GI.soMgr.GetFreeObj<SceneObject>());   // back in the pool
+            gone.visible = false;                                     // its new render node hides
+            Assert.False(gone.renderObject.activeSelf);
             GI.soMgr.RecycleObj(gone);
         }
         finally

@@ -106,8 +106,8 @@ namespace SceneBase.SceneObjects
             transform.localScale = Vector3.one;
             transform.parent = null;
             // m_bVisible is forced false first so the visible setter sees no change and skips
-            // SetActive; the render node is therefore left active, and a later visible = true does
-            // call SetActive.
+            // SetActive; the render node is therefore left active until it is destroyed below, and
+            // CreateRenderObj marks the next node visible.
             m_bVisible = false;
             visible = false;
 
@@ -223,6 +223,8 @@ namespace SceneBase.SceneObjects
                 return;
             }
             m_RenderObject = new GameObject();
+            // A new node is active, so the flag says visible too.
+            m_bVisible = true;
             _transform = m_RenderObject.transform;
             UnityEngine.Object.DontDestroyOnLoad(m_RenderObject);
         }

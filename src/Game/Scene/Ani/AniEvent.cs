@@ -11,7 +11,7 @@ namespace Game.Scene.Ani
         AE_MAIN_BODY_CHANGED = 1001,
         /// <summary>A clip starts; payload: AniEventData (pre, now, the new state's wrap mode).</summary>
         AE_ANIMATION_START = 1101,
-        /// <summary>The current state is not playing (raised on every tick while so); payload: AniEventData.</summary>
+        /// <summary>The current state stopped playing (raised once each time it stops); payload: AniEventData.</summary>
         AE_ANIMATION_END = 1102,
         /// <summary>The asked clip is missing; payload: AniEventData with its name as nowAnimName.</summary>
         AE_NO_ANIMATION = 1103,

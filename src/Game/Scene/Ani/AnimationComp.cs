@@ -45,6 +45,9 @@ namespace Game.Scene.Ani
         //播放1次反方向的标记
         protected bool m_bIsPlayback = false;
 
+        //当前动作的播完消息已发送
+        private bool m_bEndEventSent = false;
+
         public AnimationComp()
         {
             this.compName = "AnimationComp";
@@ -115,8 +118,8 @@ namespace Game.Scene.Ani
             {
                 if (m_CurAnimState != null)
                 {
-                    //停止时候记的发送动作播完消息
-                    if (!m_CurAnimState.enabled)
+                    //停止时候记的发送动作播完消息，只发一次
+                    if (!m_CurAnimState.enabled && !m_bEndEventSent)
                     {
                         WrapMode preWrapMode = WrapMode.Default;
                         AnimationState preA = this.m_PreAnimState;
@@ -126,6 +129,7 @@ namespace Game.Scene.Ani
                         }
                         m_AnimObject.evtCtrl.Event((int)AniEvent.AE_ANIMATION_END, GBEventData.G(m_AnimObject, preAnimName, animName, preWrapMode));
                     }
+                    m_bEndEventSent = !m_CurAnimState.enabled;
                 }
             }
         }
@@ -147,6 +151,9 @@ namespace Game.Scene.Ani
             m_PreAnimState = null;
             m_bLockAnimation = false;
             m_curQueuedAnimationState = null;
+            m_bIsPlayback = false;
+            m_bEndEventSent = false;
+            m_AniSpeed = 1.0f;
 
             // Stops a pending deferred replay from reaching a detached component.
             GI.timerMgr.ClearUpdateTimer(RePlayAnimation);
@@ -229,6 +236,7 @@ namespace Game.Scene.Ani
             {
                 return;
             }
+            m_bIsPlayback = false;
 
             // Only the latest request is kept; a later call overwrites an earlier unplayed one.
             if (m_AnimObject.GetAnimation() == null)//加入队列，模型未加载出来前无法执行
@@ -240,6 +248,8 @@ namespace Game.Scene.Ani
                 m_speed = speed;
                 return;
             }
+            // The model is here: this request replaces any buffered one.
+            m_TryAnimName = string.Empty;
 
             // A missing clip raises AE_NO_ANIMATION and leaves the current and previous state
             // unchanged.
@@ -320,8 +330,8 @@ namespace Game.Scene.Ani
             // The first reverse call after forward play counts as a change and takes the full
             // switch path below.
             var bPlaybackChanged = !m_bIsPlayback;
-            // Nothing shown ever sets this back to false, so from now on RePlayerAnimation replays
-            // buffered requests in reverse.
+            // PlayAnimation sets this back to false, so RePlayerAnimation replays a buffered request
+            // in the direction it was asked.
             m_bIsPlayback = true;
 
             if (m_AnimObject.GetAnimation() == null)//加入队列，模型未加载出来前无法执行
@@ -333,6 +343,8 @@ namespace Game.Scene.Ani
                 m_speed = speed;
                 return;
             }
+            // The model is here: this request replaces any buffered one.
+            m_TryAnimName = string.Empty;
             //响应动画事件不存在
             if (m_AnimObject.GetAnimation()[sName] == null)
             {

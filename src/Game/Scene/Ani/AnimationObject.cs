@@ -258,7 +258,11 @@ namespace Game.Scene.Ani
             }
             if (m_Animation != null)
             {
-                m_Animation.Stop();
+                // A disabled state keeps its time, so ContinueAnimation resumes it where it was.
+                foreach (AnimationState state in m_Animation)
+                {
+                    state.enabled = false;
+                }
             }
         }
         /// <summary>
@@ -268,7 +272,14 @@ namespace Game.Scene.Ani
         {
             if (m_Animation != null)
             {
-                m_Animation.Play();
+                // The paused states still have weight; stopped ones have none.
+                foreach (AnimationState state in m_Animation)
+                {
+                    if (state.weight > 0f)
+                    {
+                        state.enabled = true;
+                    }
+                }
             }
         }
         /// <summary>
