@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -49,8 +50,10 @@ public class EffectText : Text
         {
             if (string.IsNullOrEmpty(value))
             {
-                // Clearing text that is already empty skips parsing, and _text is left unchanged.
-                if (string.IsNullOrEmpty(m_Text))
+                // Null clears like empty text. Clearing text that is already empty, both parsed and
+                // stored, skips parsing.
+                value = string.Empty;
+                if (string.IsNullOrEmpty(m_Text) && string.IsNullOrEmpty(_text))
                 {
                     return;
                 }
@@ -134,7 +137,10 @@ public class EffectText : Text
         }
 
         // Tag ranges are character indexes, so the first glyph vertex is index * 4.
-        var tags = m_textInterpreter.tags;
+        // Gradients run first, so the glyph copies that other effects append carry their colours.
+        // Shadows run last, because a shadow turns the glyph slots into the shadow and appends the
+        // glyph after them.
+        var tags = m_textInterpreter.tags.OrderBy(t => t.type == TagType.Gradient ? 0 : t.type == TagType.Shadow ? 2 : 1).ToList();
         if (tags.Count > 0)
         {
             //是否多了换行标志
@@ -142,8 +148,8 @@ public class EffectText : Text
             // Effects write into the generator's own vertex list, appending copies after the glyph
             // quads.
             var list = verts as List<UIVertex>;
-            // Tags run in parse order. Each one reads only the first vertCount glyph vertices,
-            // never copies appended by an earlier tag.
+            // Otherwise tags run in parse order. Each one reads only the first vertCount glyph
+            // vertices, never copies appended by an earlier tag.
             for (int i = 0; i < tags.Count; i++)
             {
                 var tag = tags[i];
@@ -347,7 +353,8 @@ public class EffectText : Text
     {
         int start = tag.GetStart(useRichMode) * 4;
         int end = Mathf.Min(tag.GetEnd(useRichMode) * 4 + 4, vertCount);
-        if (end < start)
+        // An empty range (e.g. only spaces, or cut off) has no quad to draw the bar under.
+        if (end <= start)
         {
             return;
         }

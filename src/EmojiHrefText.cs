@@ -60,11 +60,11 @@ public class EmojiHrefText : Text, IPointerClickHandler
 		}
 		set
 		{
-			// An empty value clears the mesh only when something is shown now. If the label is
-			// already empty it returns early, before _text is assigned.
+			// An empty value clears the mesh and the stored text. If both are already empty it
+			// returns early.
 			if(string.IsNullOrEmpty(value))
 			{
-				if(string.IsNullOrEmpty(m_Text))
+				if(string.IsNullOrEmpty(m_Text) && string.IsNullOrEmpty(_text))
 				{
 					return;
 				}

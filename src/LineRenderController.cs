@@ -50,7 +50,8 @@ public class LineRenderController : MonoBehaviour
             m_lineRender = gameObject.AddComponent<LineRenderer>();
         }
 
-        RenderLine();
+        if (Head != null && Tail != null)
+            RenderLine();
     }
 
     private void LateUpdate()

@@ -78,8 +78,8 @@ public class PostEffectMeldevoBuffer : PostEffectBase
     void OnEnable()
     {
         // Created before the early returns because the screen grey path needs it even with no
-        // target.
-        if (grayMaterial == null)
+        // target. Without a grey shader (only outlines used) there is none.
+        if (grayMaterial == null && grayShader != null)
         {
             grayMaterial = new Material(grayShader);
         }
@@ -119,6 +119,8 @@ public class PostEffectMeldevoBuffer : PostEffectBase
         if (renderTexture == null)
             renderTexture = RenderTexture.GetTemporary(Screen.width >> downSample, Screen.height >> downSample, 0);
 
+        if (commandBuffer != null)
+            commandBuffer.Release();
         commandBuffer = new CommandBuffer();
 
         //指定和clear RenderTexture
@@ -200,8 +202,8 @@ public class PostEffectMeldevoBuffer : PostEffectBase
     public Shader grayShader;
     void OnRenderImage(RenderTexture source, RenderTexture destination)
     {
-        // Screen grey with no target needs only grayMaterial, so it runs in the else branch.
-        if ((targetObject != null || renderObjects!=null) && _Material && renderTexture && outlineMaterial && commandBuffer != null)
+        // Screen grey needs only grayMaterial, so it runs in the else branch, with or without a target.
+        if (effectType != PostEffectType.ScrrenGray && (targetObject != null || renderObjects!=null) && _Material && renderTexture && outlineMaterial && commandBuffer != null)
         {
             if (effectType == PostEffectType.OutLine)
             {

@@ -63,10 +63,13 @@ public class RenderTests : System.IDisposable
         Assert.Equal((3, (Texture)mask, "cam"), (pass3.pass, pass3.source, pass3.material.GetTexture("_BlurTex").name));
         Assert.Equal(new[] { Color.red, Color.blue }, mask.draws.Select(d => d.material.color));
 
-        fx.SetOutline(null, (int)PostEffectMeldevoBuffer.PostEffectType.ScrrenGray);
-        EngineLoop.RunFrames(1);
-        var screen = cam.targetTexture.draws.Single();
-        Assert.Equal(("cam", "Custom/Gray", 1f), (screen.source.name, screen.material.shader.name, screen.material.GetFloat("_GrayFactor")));
+        foreach (var target in new[] { null, box })                  // screen grey, with or without a target
+        {
+            fx.SetOutline(target, (int)PostEffectMeldevoBuffer.PostEffectType.ScrrenGray);
+            EngineLoop.RunFrames(1);
+            var screen = cam.targetTexture.draws.Single();
+            Assert.Equal(("cam", "Custom/Gray", 1f), (screen.source.name, screen.material.shader.name, screen.material.GetFloat("_GrayFactor")));
+        }
     }
 
     [Fact]
@@ -142,7 +145,10 @@ public class RenderTests : System.IDisposable
         Assert.Equal(DepthTextureMode.None, depthCam.depthTextureMode);
         aquas.enabled = true;
         Assert.Equal(DepthTextureMode.Depth, depthCam.depthTextureMode);
-        EngineLoop.RunFrames(40);
+        EngineLoop.RunFrames(25);
+        // t = 0.7 s, 0.2 s into the second quarter: shape 0 rises 50 -> 100, shape 1 rises 0 -> 50.
+        Assert.Equal((70f, 20f), (Mathf.Round(skin.GetBlendShapeWeight(0)), Mathf.Round(skin.GetBlendShapeWeight(1))));
+        EngineLoop.RunFrames(15);
         Assert.Equal(90f, spin.transform.eulerAngles.y, 2);
     }
 

@@ -58,6 +58,15 @@ public class UITextTests
         Assert.Equal(new Vector3(m[11].position.x, m[11].position.y), ul[0].position);   // from c's bottom left
         Assert.Equal(m[14].position.x, ul[2].position.x);                                 // to d's right
         Assert.Equal(m[11].position.y - 2f, ul[2].position.y);
+
+        // a gradient around a shadow colours the glyph, not its shadow; an outline around a shadow copies the glyph
+        m = Mesh(t, "<t=g c1=#FF0000 c2=#FF0000><t=s c=#0000FF>a</t></t><t=o c=#00FF00 x=1 y=1><t=s>b</t></t>");
+        Assert.Equal(8 + 16 + 4 + 8, m.Count);
+        Assert.Equal((Blue, Red), (m[0].color, m[28].color));
+        Assert.Equal(m[32].position - new Vector3(1f, 1f), m[8].position);
+        Assert.Equal(((Color32)Color.white, m[32].position), (m[24].color, m[24].position));
+        m = Mesh(t, "<t=g c1=#FF0000 c2=#FF0000><t=o>a</t></t>");     // the glyph drawn over the outline keeps the gradient
+        Assert.Equal(Red, m[20].color);
     }
 
     [Fact]
@@ -109,6 +118,11 @@ public class UITextTests
         var m = Mesh(t, "a<t=z c=#FF0000>b</t><t=#00FF00>c</t>");     // unknown types: nothing
         Assert.Equal(12, m.Count);
         Assert.All(m, v => Assert.Equal(new Color32(255, 255, 255, 255), v.color));
+
+        Assert.Equal(8, Mesh(t, "ab<t=u> </t>").Count);           // an underline over a trailing space only: nothing to draw
+        t.text = null;                                               // null clears like empty text
+        EngineLoop.RunFrames(1);
+        Assert.Equal(("", 0), (t.text, Mesh(t).Count));
 
         var e = Label<EmojiHrefText>("<t=2 name=nope >");                // unknown emoji: the tag stays as text
         Assert.Equal(14 * 4, Mesh(e).Count);
