@@ -198,19 +198,19 @@ namespace UnityBase.Timer
         {
             int oldIndex = -1;//如果是刷新，则记录原来的索引
             int newIndex = -1;//寻找插入的位置
-            object newKey;
-            TimerHandler newHandler;
+            object curKey;
+            TimerHandler curHandler;
             for (int i = _hanlerList.Count - 1; i >= 0; i--)
             {
-                newKey = _hanlerList[i];
-                if (newKey.Equals(key))
+                curKey = _hanlerList[i];
+                if (curKey.Equals(key))
                 {
                     oldIndex = i;
                 }
                 else if (newIndex < 0)
                 {
-                    newHandler = _handlerDic[newKey];
-                    if (priority >= newHandler.priority)//插到相同优先级后面
+                    curHandler = _handlerDic[curKey];
+                    if (priority >= curHandler.priority)//插到相同优先级后面
                     {
                         newIndex = i + 1;
                     }
