@@ -30,7 +30,7 @@ namespace UnityBase.Timer
         }
 
         /// <summary>
-        /// Only kept as values here; no timer code shown reads them.
+        /// Only kept as values here; the timers themselves do not read them.
         /// </summary>
         public int scenePriority { get; set; } = 10000;
         public int sceneLatePriority { get; set; } = 50000;
