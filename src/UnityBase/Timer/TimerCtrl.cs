@@ -10,7 +10,7 @@ namespace UnityBase.Timer
     /// </summary>
     public class TimerCtrl
     {
-        private float _currTimer;
+        private float _currTime;
         /// <summary>间隔时间(单位秒)。</summary>
         private float _delta;
         /// <summary>
@@ -62,7 +62,7 @@ namespace UnityBase.Timer
             DoClearHandler();
 
             _currFrame++;
-            _currTimer = UnityEngine.Time.time;
+            _currTime = UnityEngine.Time.time;
             _delta = UnityEngine.Time.deltaTime;
             TimerHandler handler;
             object key;
@@ -126,7 +126,7 @@ namespace UnityBase.Timer
         {
             if (!useFrame)
             {
-                return _currTimer;
+                return _currTime;
             }
             else
             {
@@ -155,9 +155,9 @@ namespace UnityBase.Timer
                 key = _index++;
             }
 
-            if (_currTimer <= 0)
+            if (_currTime <= 0)
             {
-                _currTimer = UnityEngine.Time.time;
+                _currTime = UnityEngine.Time.time;
             }
 
             if (handler != null && handler.isDisposed)
