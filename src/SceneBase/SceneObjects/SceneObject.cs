@@ -50,7 +50,7 @@ namespace SceneBase.SceneObjects
         protected Vector3 m_realSize = Vector3.one;
         //大小概念：半径
         private float m_radius;
-        private float m_readRadius;
+        private float m_realRadius;
         //中心点（大小可变）
         private bool _centerDirty = true;
         protected Vector3 m_cfgCenter = Vector3.zero;
@@ -911,7 +911,7 @@ namespace SceneBase.SceneObjects
             m_realSize.Set(m_cfgSize.x * scale.x, m_cfgSize.y * scale.y, m_cfgSize.z * scale.z);
             // The radius scales by the x scale only; for example radius 1.5 with scale (2,2,2)
             // gives realRadius 3.
-            m_readRadius = radius * scaleXYZ;
+            m_realRadius = radius * scaleXYZ;
         }
         public float width { get { return realSize.x; } }
         public float height { get { return realSize.y; } }
@@ -934,7 +934,7 @@ namespace SceneBase.SceneObjects
                 {
                     UpdateRealSize();
                 }
-                return m_readRadius;
+                return m_realRadius;
             }
         }
         #endregion
