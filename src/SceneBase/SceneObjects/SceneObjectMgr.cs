@@ -249,7 +249,7 @@ namespace SceneBase.SceneObjects
         }
         #endregion
 
-        #region GomePool
+        #region GoPool
         /// <summary>
         /// 获取Go缓存
         /// </summary>
