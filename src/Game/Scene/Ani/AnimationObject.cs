@@ -124,7 +124,7 @@ namespace Game.Scene.Ani
         {
             // Init must run before any play call, because every play method goes through this
             // component.
-            m_animComp = AddComponent<AnimationComp>("AnimationComp") as AnimationComp;
+            m_animComp = AddComponent<AnimationComp>("AnimationComp");
         }
         /// <summary>
         ///  可见性属性，重新变为可见时恢复播放当前动作
