@@ -39,8 +39,8 @@ public class FightAnimator : MonoBehaviour
             var v = m_LockGameEnemy.transform.position - m_RotateRoleNode.position;
             
             // Yields the enemy direction's yaw in the 0–360 range used by eulerAngles.
-            var kk = SignedAngleBetween(v, Vector3.forward);
-            CalcAngles(kk);
+            var angleY = SignedAngleBetween(v, Vector3.forward);
+            CalcAngles(angleY);
         }
     }
 
