@@ -51,13 +51,13 @@ namespace Game.Scene
             // count, and multiplying back by 3 gives that triangle's first index. For example, 12
             // indices make 4 triangles, Range(0, 4) returns 0 to 3, and the start index is 0, 3, 6
             // or 9. This only has a mesh to draw from after SceneLoaded has filled _navMeshData.
-            var range = UnityEngine.Random.Range(0, _navMeshData.indices.Length / 3) * 3;
+            var start = UnityEngine.Random.Range(0, _navMeshData.indices.Length / 3) * 3;
             // Two nested lerps between the triangle's three corners always land inside that
             // triangle, so the result lies on the navigation mesh.
             return Vector3.Lerp(
-                Vector3.Lerp(_navMeshData.vertices[_navMeshData.indices[range + 0]],
-                    _navMeshData.vertices[_navMeshData.indices[range + 1]], UnityEngine.Random.value),
-                _navMeshData.vertices[_navMeshData.indices[range + 2]], UnityEngine.Random.value);
+                Vector3.Lerp(_navMeshData.vertices[_navMeshData.indices[start + 0]],
+                    _navMeshData.vertices[_navMeshData.indices[start + 1]], UnityEngine.Random.value),
+                _navMeshData.vertices[_navMeshData.indices[start + 2]], UnityEngine.Random.value);
         }
 
         public Vector3 GetNavMeshRandomPosOnRange(float x, float z, float distance,float min = 0f,float max = 0f)
