@@ -921,7 +921,7 @@ public class GameInit : MonoBehaviour
                 if (hasDownSize < totalSize)
                 {
                     float data_size_percent = hasDownSize * 1.0f / totalSize;
-                    GI.evtMgr.Event(EventDefine.PartPkgProgress, (object)data_size_percent);
+                    GI.evtMgr.Event(EventDefine.PartPkgProgress, data_size_percent);
                 }
             });
         }
