@@ -52,16 +52,16 @@ public class ThreadSafeQueue<T>
         while (true)
         {
             Node<T> curTail = _tail;
-            Node<T> residue = curTail.Next;
+            Node<T> curTailNext = curTail.Next;
             // Acts only if _tail has not moved since it was read; otherwise the loop retries with
             // fresh values.
             if (curTail == _tail)
             {
-                if (residue == null)
+                if (curTailNext == null)
                 {
                     // Links the new node only if the tail's Next is still null. Failing to swing
                     // _tail afterwards is harmless because the next caller advances it.
-                    if (Interlocked.CompareExchange(ref curTail.Next, cell, residue) == residue)
+                    if (Interlocked.CompareExchange(ref curTail.Next, cell, curTailNext) == curTailNext)
                     {
                         Interlocked.CompareExchange(ref _tail, cell, curTail);
                         return;
@@ -71,7 +71,7 @@ public class ThreadSafeQueue<T>
                 {
                     // The tail is lagging behind a linked node, so help move it forward before
                     // retrying.
-                    Interlocked.CompareExchange(ref _tail, residue, curTail);
+                    Interlocked.CompareExchange(ref _tail, curTailNext, curTail);
                 }
             }
         }
