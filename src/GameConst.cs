@@ -99,11 +99,11 @@ public class GameConst
 		}
 	}
 
-	public static string GetGameVals(string args)
+	public static string GetGameVals(string key)
 	{
 		string val = string.Empty;
 		// A missing key yields null, so switches read false and WebUrl is null.
-		gameVals.TryGetValue(args, out val);
+		gameVals.TryGetValue(key, out val);
 		return val;
 	}
 	
