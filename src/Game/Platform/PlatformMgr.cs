@@ -65,13 +65,13 @@ namespace Game.Platform
                 return;
             }
             string smsgType = msg.Substring(0, idx);
-            string msg1 = msg.Substring(idx + 1);
+            string payload = msg.Substring(idx + 1);
 
             int iMsgType = -1;
             if (int.TryParse(smsgType, out iMsgType))
             {
                 GI.Log("recv platform msg: " + msg);
-                GI.evtMgr.Event(iMsgType, msg1);
+                GI.evtMgr.Event(iMsgType, payload);
             }
             else
             {
