@@ -52,13 +52,13 @@ public class PrgCtrl
     }
 
     
-    public PrgCtrl SetProgress(float p, bool dir = false)
+    public PrgCtrl SetProgress(float p, bool immediate = false)
     {
         // p is a 0–1 fraction, shown as a floored percent: 0.456 shows "45".
         lblPrg.text = Mathf.FloorToInt(p * 100).ToString();
-        // dir true sets the fill at once, which Show1stUi uses to reset. Otherwise the fill tweens
+        // immediate true sets the fill at once, which Show1stUi uses to reset. Otherwise the fill tweens
         // over 0.15 s.
-        if (!dir)
+        if (!immediate)
         {
             imgPrg.DOFillAmount(p, 0.15f);
         }
