@@ -104,8 +104,7 @@ namespace Game.Platform
         private AndroidJavaObject GetCurAndroidActivity()
         {
             AndroidJavaClass actClass = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject androidObj = actClass.GetStatic<AndroidJavaObject>("currentActivity");
-            return androidObj;
+            return actClass.GetStatic<AndroidJavaObject>("currentActivity");
         }
         /// <summary>
         /// Null or empty args calls the Java method with no arguments, so an empty string can never
