@@ -38,13 +38,13 @@ namespace Game.Comp
             else
             {
                 // The agent needs the main body's CapsuleCollider, so setup waits for event 1001.
-                _so.evtCtrl.On(1001, OnMainBodyAttached);
+                _so.evtCtrl.On(EvtEnum.CS_MAINBODY_ATTACHED, OnMainBodyAttached);
             }
         }
 
         public override void Removed()
         {
-            _so.evtCtrl.Off(1001, OnMainBodyAttached);
+            _so.evtCtrl.Off(EvtEnum.CS_MAINBODY_ATTACHED, OnMainBodyAttached);
             _so = null;
             _agent = null;
             _target = null;
