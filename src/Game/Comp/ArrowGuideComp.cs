@@ -100,12 +100,12 @@ namespace Game.Comp
         private Vector3 GetNode2(Vector3 pos, Vector3 startpos, float v)
         {
             pos = new Vector3(pos.x, pos.y, 0f);
-            return (pos - startpos) * ((float)Math.Abs(startpos.y - v) / Math.Abs(pos.y - startpos.y));
+            return (pos - startpos) * (Math.Abs(startpos.y - v) / Math.Abs(pos.y - startpos.y));
         }
         private Vector3 GetNode(Vector3 pos, Vector3 startpos, float v)
         {
             pos = new Vector3(pos.x, pos.y, 0f);
-            return (pos - startpos) * ((float)Math.Abs(startpos.x - v) / Math.Abs(pos.x - startpos.x));
+            return (pos - startpos) * (Math.Abs(startpos.x - v) / Math.Abs(pos.x - startpos.x));
         }
     }
 
