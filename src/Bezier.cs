@@ -177,8 +177,7 @@ public class Bezier : MonoBehaviour {
 
         for (int i = 0; i < p.Length - 1; i++)
         {
-            Vector3 pt = (1 - t) * p[i] + t * p[i + 1];
-            p1[i] = pt;
+            p1[i] = (1 - t) * p[i] + t * p[i + 1];
         }
 
         return BezierVector3(t, p1);

@@ -68,7 +68,6 @@ namespace Game.Comp
             // Renderer.materials returns instanced copies, so the saved arrays are this object's
             // own instances and restoring them does not touch shared materials.
             m_renderers = m_so.mainBody.GetComponentsInChildren<Renderer>();
-            Material[] mats2 = null;
             Renderer renderer = null;
             for (int i = 0; i < m_renderers.Length; i++)
             {
@@ -77,8 +76,7 @@ namespace Game.Comp
                 // renderer type are kept but never applied.
                 if (renderer is MeshRenderer || renderer is SkinnedMeshRenderer)
                 {
-                    mats2 = renderer.materials;
-                    m_originMats[renderer] = mats2;
+                    m_originMats[renderer] = renderer.materials;
                 }
             }
 

@@ -98,8 +98,7 @@ namespace Game.Comp
             Vector3[] np = new Vector3[p.Length - 1];
             for (int i = 0; i < p.Length - 1; i++)
             {
-                Vector3 v = (1 - t) * p[i] + t * p[i + 1];
-                np[i] = v;
+                np[i] = (1 - t) * p[i] + t * p[i + 1];
             }
             return BezierVector3(t, np);
         }
