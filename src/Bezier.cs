@@ -13,7 +13,7 @@ public class Bezier : MonoBehaviour {
     private int SEGMENT_COUNT = 50;
     private int curveCount;
 
-    private int layerOrder;
+    private int sortingLayerID;
 
     [Range(0f, 1f)]
 	public float k;
@@ -25,7 +25,7 @@ public class Bezier : MonoBehaviour {
             lineRenderer = GetComponent<LineRenderer>();
         }
 
-        lineRenderer.sortingLayerID = layerOrder;
+        lineRenderer.sortingLayerID = sortingLayerID;
 
         // Each curve takes three points, curve j using 3j to 3j+2; leftover points are ignored, so
         // 7 points give 2 curves.
@@ -54,11 +54,11 @@ public class Bezier : MonoBehaviour {
             {
                 float t = i / (float)SEGMENT_COUNT;
                 int nodeIndex = j * 3;
-                Vector3 pixel = SquarePoint(t, controlPoints[nodeIndex].position, controlPoints[nodeIndex + 1].position, controlPoints[nodeIndex + 2].position);
+                Vector3 point = SquarePoint(t, controlPoints[nodeIndex].position, controlPoints[nodeIndex + 1].position, controlPoints[nodeIndex + 2].position);
                 // The count grows to index + 1 before each write and ends at curveCount *
                 // SEGMENT_COUNT.
                 lineRenderer.SetVertexCount(((j * SEGMENT_COUNT) + i));
-                lineRenderer.SetPosition((j * SEGMENT_COUNT) + (i - 1), pixel);
+                lineRenderer.SetPosition((j * SEGMENT_COUNT) + (i - 1), point);
 
             }
         }
@@ -108,9 +108,9 @@ public class Bezier : MonoBehaviour {
 
         for (int i = 1; i <= ptCount; i++)
         {
-            Vector3 beforePt = SquarePoint(i / (float)ptCount, p0, p1, p2);
-            distance += Vector3.Distance(beforePt, curPt);
-            curPt = beforePt;
+            Vector3 nextPt = SquarePoint(i / (float)ptCount, p0, p1, p2);
+            distance += Vector3.Distance(nextPt, curPt);
+            curPt = nextPt;
         }
 
         return distance;
@@ -155,9 +155,9 @@ public class Bezier : MonoBehaviour {
 
         for (int i = 1; i <= ptCount; i++)
         {
-            Vector3 beforePt = CubicPoint(i / (float)ptCount, p0, p1, p2, p3);
-            distance += Vector3.Distance(beforePt, curPt);
-            curPt = beforePt;
+            Vector3 nextPt = CubicPoint(i / (float)ptCount, p0, p1, p2, p3);
+            distance += Vector3.Distance(nextPt, curPt);
+            curPt = nextPt;
         }
 
         return distance;
