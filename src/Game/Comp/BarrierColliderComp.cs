@@ -46,10 +46,10 @@ namespace Game.Comp
 			{
 				// The point on the player's collider nearest this barrier's origin is reported as
 				// the hit point.
-				var col = coll.ClosestPoint(transform.position);
+				var hitPoint = coll.ClosestPoint(transform.position);
 				if (null != _hitCreatureCallback)
 				{
-					_hitCreatureCallback(col);
+					_hitCreatureCallback(hitPoint);
 				}
 			}
 		}

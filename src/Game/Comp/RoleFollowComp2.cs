@@ -55,10 +55,10 @@ namespace Game.Comp
             }
 
             _so.position = _target.position - _target.forward * _r;
-            float eularY = Mathf.DeltaAngle(_so.eulerAnglesY, _target.eulerAngles.y);
+            float deltaYaw = Mathf.DeltaAngle(_so.eulerAnglesY, _target.eulerAngles.y);
             // Eases yaw toward the target by deltaTime times rotateSpeed times the gap each frame,
             // the short way round: a 30 degree gap at 0.02 s and rotateSpeed 1 turns 0.6 degrees.
-            _so.eulerAnglesY += eularY * Time.deltaTime * _rotateSpeed;
+            _so.eulerAnglesY += deltaYaw * Time.deltaTime * _rotateSpeed;
         }
 
         public void Init(Transform target, float r, float moveSpeed, float rotateSpeed)

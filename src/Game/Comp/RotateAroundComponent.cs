@@ -106,9 +106,9 @@ namespace Game.Comp
                 Vector3 tr = Vector3.Normalize(UB.ubUtil.tv3 - m_TargetTrasform.position) * m_Radius;   //从目标指向自身的长度等于半径的向量  
                 // _offset is added after rotating, so it shifts the whole orbit rather than
                 // turning with it.
-                Vector3 offset = rotation * tr + m_TargetTrasform.position + _offset;         //计算绕目标旋转后的坐标  
+                Vector3 orbitPos = rotation * tr + m_TargetTrasform.position + _offset;         //计算绕目标旋转后的坐标  
 
-                _rotateTransform.position = Vector3.Lerp(_rotateTransform.position, offset, ratio);
+                _rotateTransform.position = Vector3.Lerp(_rotateTransform.position, orbitPos, ratio);
             }
         }
 
