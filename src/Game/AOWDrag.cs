@@ -6,7 +6,7 @@ namespace Game
     public class AOWDrag : MonoBehaviour
     {
         Camera _camera;
-        LayerMask _canDrag;//射线的遮罩
+        LayerMask _dragMask;//射线的遮罩
         LayerMask _ground;
         GameObject _dragGo;
         Vector3 _startPos;
@@ -31,7 +31,7 @@ namespace Game
         void Start()
         {
             _camera = Camera.main;
-            _canDrag = 1 << LayerMask.NameToLayer("DummyCol");
+            _dragMask = 1 << LayerMask.NameToLayer("DummyCol");
             _ground = 1 << LayerMask.NameToLayer("Ground");
         }
 
@@ -144,7 +144,7 @@ namespace Game
         bool CheckGameObject()
         {
             _ray = _camera.ScreenPointToRay(Input.mousePosition);//获取从摄像机发射到点击坐标的射线
-            if (Physics.Raycast(_ray, out _hit, 100, _canDrag))//对可拖拽层的碰撞体进行射线检测
+            if (Physics.Raycast(_ray, out _hit, 100, _dragMask))//对可拖拽层的碰撞体进行射线检测
             {
                 _isDrag = true;
                 _dragGo = _hit.collider.gameObject;

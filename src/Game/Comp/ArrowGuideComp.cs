@@ -18,7 +18,7 @@ namespace Game.Comp
 
         public void SetGuide(Transform _target)
         {
-            targets = _target;
+            target = _target;
         }
         public void SetArrows(Transform trans, Transform _rotateTrans)
         {
@@ -31,14 +31,14 @@ namespace Game.Comp
 
         public override void Update()
         {
-            UpdateArrow(arrow, roateTran, targets);
+            UpdateArrow(arrow, roateTran, target);
         }
         Transform arrow;
         Transform roateTran;
-        Transform targets;
-        private void UpdateArrow(Transform arrows, Transform roateTrans, Transform target)
+        Transform target;
+        private void UpdateArrow(Transform arrow, Transform roateTrans, Transform target)
         {
-            if (target == null || arrows == null)
+            if (target == null || arrow == null)
             {
                 return;
             }
@@ -47,12 +47,12 @@ namespace Game.Comp
             // inside the screen rectangle, which is why z is checked.
             if (0f < pos.x && pos.x < Screen.width && pos.y > 0f && pos.y < Screen.height && pos.z > 0f)
             {
-                arrows.gameObject.SetActive(false);
+                arrow.gameObject.SetActive(false);
                 return;
             }
             else
             {
-                arrows.gameObject.SetActive(true);
+                arrow.gameObject.SetActive(true);
             }
             if (pos.z < 0f)
             {
@@ -69,7 +69,7 @@ namespace Game.Comp
             // Height over width, e.g. 1080/1920 = 0.5625 in landscape.
             var screenrote = Screen.height / (float)Screen.width;
             var per = Math.Abs(dir.y / dir.x);
-            var arrowsize = arrows.GetComponent<RectTransform>().sizeDelta.x;
+            var arrowsize = arrow.GetComponent<RectTransform>().sizeDelta.x;
             Vector3 v3;
             if (pos.x < start_pos.x)
             {
@@ -94,7 +94,7 @@ namespace Game.Comp
             {
                 v3.y = UIRoot.Instance.rectTransform().sizeDelta.y * 1f / 2 - arrowsize * 1.8f * screenrote;
             }
-            arrows.transform.localPosition = v3;
+            arrow.transform.localPosition = v3;
         }
 
         private Vector3 GetNode2(Vector3 pos, Vector3 startpos, float v)
