@@ -161,13 +161,13 @@ namespace Game.Comp
             _returnPoses[index] = _so.position + new Vector3(dx, 0, dz);
         }
 
-        private void Return2InitPositionAndRotation(bool dir = false)
+        private void Return2InitPositionAndRotation(bool immediately = false)
         {
             if (_roles.Count == 1)
             {
                 _roles[0].position = _so.position;
                 // A single returning role is back at once, so the formation is idle again.
-                if (!dir) _state = 0;
+                if (!immediately) _state = 0;
                 return;
             }
 
@@ -177,7 +177,7 @@ namespace Game.Comp
                 CalReturnPos(i);
             }
 
-            if (dir)
+            if (immediately)
             {
                 for (i = 0; i < _roles.Count; ++i)
                 {

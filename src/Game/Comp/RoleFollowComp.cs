@@ -127,11 +127,11 @@ namespace Game.Comp
             _centerPos = _target.position - _target.forward;   //用于rotate的旋转中心
         }
 
-        public void SetFollowTarget(Transform t,Vector2 offset, bool dir)
+        public void SetFollowTarget(Transform t,Vector2 offset, bool immediately)
         {
             _target = t;
             _offfset = offset;
-            if (dir)
+            if (immediately)
             {
                 CalTargetPos();
                 _so.position = _targetPos;
