@@ -174,12 +174,12 @@ public class EffectText : Text
         // Re-read the count because the effects appended vertices.
         vertCount = verts.Count;
         var rect = rectTransform.rect;
-        var anchorPing = GetTextAnchorPivot(alignment);
+        var anchorPivot = GetTextAnchorPivot(alignment);
         var textAnchorPivot = Vector2.zero;
-        textAnchorPivot.x = anchorPing.x == 1 ? rect.xMax : rect.xMin;
+        textAnchorPivot.x = anchorPivot.x == 1 ? rect.xMax : rect.xMin;
         // Pixel-snaps the corner that the alignment anchors to, and shifts every vertex by the
         // same rounding.
-        textAnchorPivot.y = anchorPing.y == 0 ? rect.yMin : rect.yMax;
+        textAnchorPivot.y = anchorPivot.y == 0 ? rect.yMin : rect.yMax;
         var roundingOffset = PixelAdjustPoint(textAnchorPivot) - textAnchorPivot;
 
         toFill.Clear();
@@ -227,10 +227,10 @@ public class EffectText : Text
         {
             return;
         }
-        int num2 = verts.Count + ((end - start) * 4);
-        if (verts.Capacity < num2)
+        int capacity = verts.Count + ((end - start) * 4);
+        if (verts.Capacity < capacity)
         {
-            verts.Capacity = num2;
+            verts.Capacity = capacity;
         }
         UIVertex item;
         for (int i = start; i < end; i++)
@@ -265,10 +265,10 @@ public class EffectText : Text
         {
             return;
         }
-        int num2 = verts.Count + (((end - start) * 4) * 5);
-        if (verts.Capacity < num2)
+        int capacity = verts.Count + (((end - start) * 4) * 5);
+        if (verts.Capacity < capacity)
         {
-            verts.Capacity = num2;
+            verts.Capacity = capacity;
         }
         UIVertex item;
         // Four offset copies at (+-x, +-y), drawn before the copy of the glyph appended
@@ -342,7 +342,7 @@ public class EffectText : Text
     /// <summary>
     /// The underline text
     /// </summary>
-    static private TextGenerator underlineText = new TextGenerator();
+    static private TextGenerator underlineGenerator = new TextGenerator();
 
     /// <summary>
     /// Applies the underline effect.
@@ -358,19 +358,19 @@ public class EffectText : Text
         {
             return;
         }
-        int num2 = verts.Count + ((end - start) * 4);
-        if (verts.Capacity < num2)
+        int capacity = verts.Count + ((end - start) * 4);
+        if (verts.Capacity < capacity)
         {
-            verts.Capacity = num2;
+            verts.Capacity = capacity;
         }
         var extents = rectTransform.rect.size;
         var settings = GetGenerationSettings(extents);
 
         // An underscore is generated with the same settings as the text, to borrow a glyph from
         // the same font texture.
-        underlineText.Populate("_", settings);
-        underlineText.Invalidate();
-        var underlineVerts = underlineText.verts;
+        underlineGenerator.Populate("_", settings);
+        underlineGenerator.Invalidate();
+        var underlineVerts = underlineGenerator.verts;
 
         // All four corners sample the middle of the underscore's UV rect, so the bar is filled by
         // a single texel area of that glyph.
@@ -391,28 +391,28 @@ public class EffectText : Text
         float minYPos = vert.position.y;
         float maxYPos = verts[start].position.y;
         var underlinePositions = new Vector3[4];
-        UIVertex item2;
+        UIVertex corner;
 
         // Walks the bottom-right corner of each quad in the range.
         for (int j = start + 2; j <= end - 2; j += 4)
         {
-            item2 = verts[j];
-            bool flag = Mathf.Abs(item2.position.y - vert.position.y) > verticalTolerance;
-            if (flag || j == (end - 2))
+            corner = verts[j];
+            bool newLine = Mathf.Abs(corner.position.y - vert.position.y) > verticalTolerance;
+            if (newLine || j == (end - 2))
             {
                 // On a line break, the bar ends at the previous quad. On the last quad with no
                 // break, it ends at that quad.
-                int num4 = (flag || j != (end - 2)) ? (j - 4) : j;
-                item2 = verts[num4];
-                minYPos = Mathf.Min(minYPos, item2.position.y);
-                maxYPos = Mathf.Max(maxYPos, verts[num4 - 1].position.y);
+                int barEnd = (newLine || j != (end - 2)) ? (j - 4) : j;
+                corner = verts[barEnd];
+                minYPos = Mathf.Min(minYPos, corner.position.y);
+                maxYPos = Mathf.Max(maxYPos, verts[barEnd - 1].position.y);
                 // The bar is h high, with its top edge at the lowest glyph bottom seen on the
                 // line.
                 var sPos = new Vector2(vert.position.x, (minYPos - tag.h));
 
                 underlinePositions[0] = sPos + new Vector2(0, tag.h);
-                underlinePositions[1] = underlinePositions[0] + new Vector3(item2.position.x - vert.position.x, 0);
-                underlinePositions[2] = sPos + new Vector2(item2.position.x - vert.position.x, 0);
+                underlinePositions[1] = underlinePositions[0] + new Vector3(corner.position.x - vert.position.x, 0);
+                underlinePositions[2] = sPos + new Vector2(corner.position.x - vert.position.x, 0);
                 underlinePositions[3] = sPos;
 
                 for (int k = 0; k < 4; k++)
@@ -425,7 +425,7 @@ public class EffectText : Text
                 // The next line starts at the bottom-left of the quad that broke the line.
                 vert = verts[j + 1];
                 minYPos = vert.position.y;
-                if (flag && (j == (end - 2)))
+                if (newLine && (j == (end - 2)))
                 {
                     // If the break came on the last quad, that quad is visited again as a one-quad
                     // line of its own.
@@ -434,7 +434,7 @@ public class EffectText : Text
             }
             else
             {
-                minYPos = Mathf.Min(minYPos, item2.position.y);
+                minYPos = Mathf.Min(minYPos, corner.position.y);
                 maxYPos = Mathf.Max(maxYPos, verts[j - 1].position.y);
             }
         }
@@ -590,20 +590,20 @@ public class EffectText : Text
             Clear();
             open.Clear();
             var beginIndex = 0;
-            var matchCollection = TagReg.Match(inputText);
+            var tagMatch = TagReg.Match(inputText);
             var restext = "";
             int size = 0;
-            while (matchCollection.Success)
+            while (tagMatch.Success)
             {
-                restext = inputText.Substring(beginIndex, matchCollection.Index - beginIndex);
+                restext = inputText.Substring(beginIndex, tagMatch.Index - beginIndex);
                 s_TextBuilder.Append(restext);
-                beginIndex = matchCollection.Index + matchCollection.Length;
+                beginIndex = tagMatch.Index + tagMatch.Length;
                 // size counts only visible glyphs up to the current point, which gives the
                 // non-rich indexes.
                 size += ReplaceRichText(restext).Length;
                 // "</t>" closes the most recently opened tag, so tags nest. A "</t>" with nothing
                 // open is dropped.
-                if (matchCollection.Value == TagSuffix)
+                if (tagMatch.Value == TagSuffix)
                 {
                     if (open.Count > 0)
                     {
@@ -624,16 +624,16 @@ public class EffectText : Text
                         info.Reset();
                         pool.Release(info);
                     }
-                    matchCollection = matchCollection.NextMatch();
+                    tagMatch = tagMatch.NextMatch();
                     continue;
                 }
-                var match = pool.Get();
-                match.tagMatch = matchCollection;
+                var openInfo = pool.Get();
+                openInfo.tagMatch = tagMatch;
                 // Start indexes are taken before the enclosed text is appended.
-                match.start = s_TextBuilder.Length;
-                match.start_NotRichMode = size;
-                open.Add(match);
-                matchCollection = matchCollection.NextMatch();
+                openInfo.start = s_TextBuilder.Length;
+                openInfo.start_NotRichMode = size;
+                open.Add(openInfo);
+                tagMatch = tagMatch.NextMatch();
             }
 
             // Tags still open at the end produce no effect, and their info objects go back to the
@@ -711,12 +711,12 @@ public class EffectText : Text
                 var match = TagReg.Match(tagMatch.Value);
                 if (match.Success)
                 {
-                    var typeandvalue = match.Groups[1].Value;
+                    var typeName = match.Groups[1].Value;
                     // A type that starts with '#', or that is not s/o/g/u, yields no tag.
-                    if (!typeandvalue.StartsWith("#"))
+                    if (!typeName.StartsWith("#"))
                     {
                         var matches = ItemReg.Matches(match.Groups[2].Value);
-                        switch (typeandvalue)
+                        switch (typeName)
                         {
                             case "s":
                                 tag = Pool<Shadow>.Get();
