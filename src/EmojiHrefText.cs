@@ -449,12 +449,12 @@ public class EmojiHrefText : Text, IPointerClickHandler
 			}
 		}
 		//修正偏移
-		Vector2 extents = new Vector2(verts[0].position.x, verts[0].position.y) * unitsPerPixel;
-		extents = PixelAdjustPoint(extents) - extents;
+		Vector2 roundingOffset = new Vector2(verts[0].position.x, verts[0].position.y) * unitsPerPixel;
+		roundingOffset = PixelAdjustPoint(roundingOffset) - roundingOffset;
 
 		toFill.Clear();
 
-		if(extents != Vector2.zero)
+		if(roundingOffset != Vector2.zero)
 		{
 			for(int i = 0; i < vertCount; ++i)
 			{
@@ -462,8 +462,8 @@ public class EmojiHrefText : Text, IPointerClickHandler
 				int pos = i & 3;
 				s_TempVerts[pos] = verts[i];
 				s_TempVerts[pos].position *= unitsPerPixel;
-				s_TempVerts[pos].position.x += extents.x;
-				s_TempVerts[pos].position.y += extents.y;
+				s_TempVerts[pos].position.x += roundingOffset.x;
+				s_TempVerts[pos].position.y += roundingOffset.y;
 				if(pos == 3)
 				{
 					toFill.AddUIVertexQuad(s_TempVerts);
@@ -493,11 +493,11 @@ public class EmojiHrefText : Text, IPointerClickHandler
 			{
 				// All underline UVs are set to the centre of the '_' glyph. The quad then samples
 				// one solid spot and can stretch to any width.
-				Vector2 pos = (ulVerts[0].uv0 + ulVerts[2].uv0) / 2;
+				Vector2 uv = (ulVerts[0].uv0 + ulVerts[2].uv0) / 2;
 				for(int i = 0; i < 4; ++i)
 				{
 					var ulVert = ulVerts[i];
-					ulVert.uv0 = pos;
+					ulVert.uv0 = uv;
 					ulVerts[i] = ulVert;
 				}
 				ApplyHrefInfo(toFill, ulVerts, useRichTextMode);
@@ -530,9 +530,9 @@ public class EmojiHrefText : Text, IPointerClickHandler
 				continue;
 			}
 			// These are character indices: the vertex index divided by 4.
-			int startLine = startIndex / 4;
-			int endLine = (endIndex - 3) / 4;
-			KeyValuePair<int, int> lineIndex = GetHrefBetweenLines(startLine, endLine, lines);
+			int startChar = startIndex / 4;
+			int endChar = (endIndex - 3) / 4;
+			KeyValuePair<int, int> lineIndex = GetHrefBetweenLines(startChar, endChar, lines);
 			int clampedEndIndex = Mathf.Min(endIndex + 1, toFill.currentVertCount);
 			if(lineIndex.Key == lineIndex.Value)// only one line
 			{
