@@ -36,7 +36,7 @@ public class LineRenderController : MonoBehaviour
 
     private float totolPointCount;
     private float completeDistance;
-    private float alpha;
+    private float halfDistance;
     private float blockDistance;
     private Vector3 directionStartToEnd;
     private float distanceStartEndY;
@@ -84,7 +84,7 @@ public class LineRenderController : MonoBehaviour
         totolPointCount = LineRenderCOunt + lineRenderInsideCount;
         directionStartToEnd = (endPoint - startPoint).normalized;
         completeDistance = Vector3.Distance(startPoint, endPoint);
-        alpha = completeDistance / 2;
+        halfDistance = completeDistance / 2;
 
         //每一段的距离
         blockDistance = completeDistance / (totolPointCount - 1);
@@ -116,7 +116,7 @@ public class LineRenderController : MonoBehaviour
             var distance = i * blockDistance;
             // passFactor runs from −circlaNum at Head to +circlaNum at Tail, and is 0 at the
             // midpoint.
-            var passFactor = (distance - alpha) / alpha * circlaNum;
+            var passFactor = (distance - halfDistance) / halfDistance * circlaNum;
             var standardPoint = directionStartToEnd * distance;
 
             float calcY;
