@@ -134,19 +134,19 @@ public class MyUnity
     /// <summary>
     /// 屏幕坐标转UI的local坐标(基于UIRoot.Inst.rootCanvas)
     /// </summary>
-    public static Vector2 ScreenToUIPos(Vector3 wPos)
+    public static Vector2 ScreenToUIPos(Vector3 screenPos)
     {
-        return ScreenToUIPos(wPos, UIRoot.Instance.rootCanvas);
+        return ScreenToUIPos(screenPos, UIRoot.Instance.rootCanvas);
     }
 
     /// <summary>
     /// 屏幕坐标转UI的local坐标
     /// </summary>
-    public static Vector2 ScreenToUIPos(Vector3 wPos, Canvas canvas)
+    public static Vector2 ScreenToUIPos(Vector3 screenPos, Canvas canvas)
     {
         Vector2 uiPos = Vector2.zero;
         // If the point cannot be mapped, the result stays zero.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, wPos, canvas.worldCamera, out uiPos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, screenPos, canvas.worldCamera, out uiPos);
         return uiPos;
     }
 
