@@ -183,7 +183,7 @@ public class UIResouse
     {
         if (string.IsNullOrEmpty(texName))
             return;
-        Texture2D thumbnailBytes = null;
+        Texture2D texture = null;
         string path = "UI/Texture/" + texName + ".png";
         // Always true, since ".png" was already appended above.
         if (!path.EndsWith(".png"))
@@ -194,8 +194,8 @@ public class UIResouse
         {
             AbData abData = GI.resMgr.Load<AbData>(node.bundleUrl, ((resData) =>
             {
-                thumbnailBytes = (resData as AbData).GetSubObj<Texture2D>(node.assetName);
-                endFunc(thumbnailBytes);
+                texture = (resData as AbData).GetSubObj<Texture2D>(node.assetName);
+                endFunc(texture);
             }), true);
             if (!string.IsNullOrEmpty(panelPath))
             {
