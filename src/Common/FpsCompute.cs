@@ -16,7 +16,7 @@ namespace Common
         //up date freq
         protected float m_fUpdateInterval = 0.5f;
         //int cur fps
-        protected int m_fCurFPS = 60;
+        protected int m_iCurFPS = 60;
         //float left update  time;
         protected float m_fTimeLeft;
         // call back when  fps change
@@ -43,7 +43,7 @@ namespace Common
         {
             get
             {
-                return m_fCurFPS;
+                return m_iCurFPS;
             }
         }
 
@@ -85,18 +85,18 @@ namespace Common
             {
                 // The cast applies before dividing, so this is integer division: 1500.7 over 30
                 // frames gives 50. The result is then capped to 0..60.
-                m_fCurFPS = (int)m_fAccumulated / m_iFrameCounts;
-                if (m_fCurFPS > 60)
-                    m_fCurFPS = 60;
-                else if (m_fCurFPS < 0)
-                    m_fCurFPS = 0;
+                m_iCurFPS = (int)m_fAccumulated / m_iFrameCounts;
+                if (m_iCurFPS > 60)
+                    m_iCurFPS = 60;
+                else if (m_iCurFPS < 0)
+                    m_iCurFPS = 0;
 
                 m_fTimeLeft = m_fUpdateInterval;
                 m_fAccumulated = 0.0f;
                 m_iFrameCounts = 0;
 
                 if (s_FPSCallback != null)
-                    s_FPSCallback(m_fCurFPS);
+                    s_FPSCallback(m_iCurFPS);
 
             }
         }
@@ -108,13 +108,13 @@ namespace Common
 
             // Thresholds follow targetFrameRate: at 60, values of 54 and up are green, 50 to 53
             // yellow, and lower ones red.
-            if (m_fCurFPS >= Application.targetFrameRate - 6)
+            if (m_iCurFPS >= Application.targetFrameRate - 6)
                 m_style.normal.textColor = Color.green;
-            else if (m_fCurFPS >= Application.targetFrameRate - 10)
+            else if (m_iCurFPS >= Application.targetFrameRate - 10)
                 m_style.normal.textColor = Color.yellow;
             else
                 m_style.normal.textColor = Color.red;
-            GUI.Label(new Rect(0, 0, 200, 100), string.Format("fps:{0}", m_fCurFPS), m_style);
+            GUI.Label(new Rect(0, 0, 200, 100), string.Format("fps:{0}", m_iCurFPS), m_style);
         }
     }
 }
