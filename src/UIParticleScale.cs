@@ -36,8 +36,8 @@ public class UIParticleScale : MonoBehaviour
 
 	void Start()
 	{
-		float wdith = 1024f;
-		float height = 2048f;
+		float wdith = GameConst.STANDARD_WIDTH;
+		float height = GameConst.STANDARD_HEIGHT;
 		float standardScale = wdith / height;
 		float curScale = (float)Screen.width / (float)Screen.height;
 		foreach(ScaleData s in scaleDatas)
