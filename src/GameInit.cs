@@ -634,7 +634,7 @@ public class GameInit : MonoBehaviour
                 {
                     File.Delete(destFile);
                 }
-                if (destFile.EndsWith(".lzma", StringComparison.InvariantCultureIgnoreCase))
+                if (destFile.EndsWith("lzma", StringComparison.InvariantCultureIgnoreCase))
                 {
                     File.Delete(destFile.Substring(0, destFile.Length - 5));
                 }
@@ -678,7 +678,7 @@ public class GameInit : MonoBehaviour
 
             File.WriteAllText(dataPath + "files.txt", filesText_bak);
 
-            if (item.Value.EndsWith(".lzma", StringComparison.InvariantCultureIgnoreCase))
+            if (item.Value.EndsWith("lzma", StringComparison.InvariantCultureIgnoreCase))
             {
                 Debug.Log("lzma解压热更的文件" + item.Value);
             }
@@ -967,7 +967,7 @@ public class GameInit : MonoBehaviour
                     if (!File.Exists(srcPath))
                     {
                         File.Move(path, srcPath);//把剪切，目录最后为文件名
-                        if (srcPath.EndsWith(".lzma", StringComparison.InvariantCultureIgnoreCase))
+                        if (srcPath.EndsWith("lzma", StringComparison.InvariantCultureIgnoreCase))
                         {
                             Debug.Log("有压缩文件");
                         }
