@@ -52,13 +52,13 @@ public class PrgCtrl
     }
 
     
-    public PrgCtrl SetProgress(float p, bool immediate = false)
+    public PrgCtrl SetProgress(float p, bool immediately = false)
     {
         // p is a 0–1 fraction, shown as a floored percent: 0.456 shows "45".
         lblPrg.text = Mathf.FloorToInt(p * 100).ToString();
-        // immediate true sets the fill at once, which Show1stUi uses to reset. Otherwise the fill tweens
+        // immediately true sets the fill at once, which Show1stUi uses to reset. Otherwise the fill tweens
         // over 0.15 s.
-        if (!immediate)
+        if (!immediately)
         {
             imgPrg.DOFillAmount(p, 0.15f);
         }
